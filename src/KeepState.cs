@@ -1,0 +1,153 @@
+using UnityEngine;
+using LitJson;
+using System;
+
+
+/// <summary>
+/// Restores one pending screen or match saved through MetaGame, at most once per saved record.
+/// </summary>
+public class KeepState {
+	public static Action<string> OnRecoveringState;
+
+	public static bool RestoreState() {
+		try {
+			KeepStateData data = MetaGame.Instance.GetKeepStateData();
+			if(data == null) {
+				return false;
+			}
+			if(OnRecoveringState != null) {
+				OnRecoveringState(data.type);
+			}
+			KeepStateTypes m = StringToKeepStateTypes(data.type);
+			if(m == KeepStateTypes.none) {
+				// The name is reported through OnRecoveringState before this check, so listeners
+				// see unknown types too.
+				throw new Exception("unknown type: " + data.type);
+			}
+			KeepStateBase m_data = KeepState.Create(m);
+			m_data.data.data = data.data;
+			m_data.restore();
+			// The record is cleared after success and after any failure alike, so a broken record
+			// cannot fail again on every launch.
+			MetaGame.Instance.SetKeepStateData(null);
+			return true;
+		} catch(Exception e) {
+			Debug.LogError("RestoreState: "+e.Message);
+			MetaGame.Instance.SetKeepStateData(null);
+			return false;
+		}
+	}
+
+	/// <summary>
+	/// Matches on enum names; any type without a branch here, including none, throws rather than
+	/// returning null.
+	/// </summary>
+	public static KeepStateBase Create(KeepStateTypes type) {
+		KeepStateBase m = null;
+
+		string typeName = type.ToString();
+		if(typeName == KeepStateTypes.replaceQuest.ToString()) {
+			m = new KeepStateReplaceQuest();
+		} else if(typeName == KeepStateTypes.freeShrine.ToString()) {
+			m = new KeepStateFreeShrine();
+		} else if(typeName == KeepStateTypes.gameContinue.ToString()) {
+			m = new KeepStateGameContinue();
+		}
+
+		if(m != null) {
+			m.data = new KeepStateData();
+			m.data.type = typeName;
+		} else {
+			throw new Exception("failed to instantiate " + type.ToString());
+		}
+
+		return m;
+	}
+
+	/// <summary>
+	/// Exact, case-sensitive name match; null or unknown strings give none.
+	/// </summary>
+	public static KeepStateTypes StringToKeepStateTypes(string str) {
+		foreach(KeepStateTypes f in Enum.GetValues(typeof(KeepStateTypes))) {
+			if(f.ToString() == str) {
+				return f;
+			}
+		}
+		return KeepStateTypes.none;
+	}
+}
+
+public class KeepStateData {
+	public string type;
+	public string data;
+}
+public abstract class KeepStateBase {
+	public KeepStateData data;
+
+	public abstract void save();
+	public abstract void restore();
+}
+
+/// <summary>
+/// Stores which quest index and location were being replaced, so the replacement is finished after
+/// a restart.
+/// </summary>
+class KeepStateReplaceQuest : KeepStateBase {
+	public override void save() {
+		dataModel first = new dataModel();
+		first.questToReplace = SingletonBehaviour<Quests>.Instance.questIndexWeAreTryingToReplace;
+		first.location = SingletonBehaviour<Quests>.Instance.locationFromWhereWeAreTryingToReplaceQuest;
+		data.data = JsonMapper.ToJson(first);
+	}
+	public override void restore() {
+		dataModel modelResult = JsonMapper.ToObject<dataModel>(data.data);
+
+		// The menu screens are rebuilt first so that the quest list exists to refresh after the
+		// replacement.
+		MainMenuUI.InstantiateScreen();
+		QuestMenuUI.InstantiateScreen(false);
+		SingletonBehaviour<Quests>.Instance.ReplaceQuestWithRandomQuest(modelResult.questToReplace, modelResult.location);
+		if(SingletonBehaviour<QuestMenuUI>.HasInstance) {
+			SingletonBehaviour<QuestMenuUI>.Instance.UpdateCurrentQuestsList();
+		}
+	}
+
+	public struct dataModel {
+		public int questToReplace;
+		public string location;
+	}
+}
+
+class KeepStateFreeShrine : KeepStateBase {
+	public override void save() {
+	}
+	public override void restore() {
+		ShrineUI.InstantiateScreen(false);
+	}
+}
+
+/// <summary>
+/// Saves match stats and horde state as JSON; restore starts a new match in the stage group named
+/// by the saved stats.
+/// </summary>
+class KeepStateGameContinue : KeepStateBase {
+	public override void save() {
+
+		GameContinuePersistenceData dataToSave = new GameContinuePersistenceData();
+		dataToSave.matchStatsPersistenceData = SingletonBehaviour<Match>.Instance.matchStats.GetPersistenceData();
+		dataToSave.hordePersistenceData = SingletonBehaviour<Match>.Instance.stageManager.hordeManager.GetPersistenceData();
+
+		data.data = JsonMapper.ToJson(dataToSave);
+	}
+	public override void restore() {
+		GameContinuePersistenceData dataLoaded = JsonMapper.ToObject<GameContinuePersistenceData>(data.data);
+
+		StageManager.StageGroup stageGroup = StageManager.GetStageGroupByName(dataLoaded.matchStatsPersistenceData.stage);
+		Match.InstantiateNewMatch(stageGroup, true, dataLoaded);
+	}
+}
+
+public class GameContinuePersistenceData {
+	public MatchStatesPersistenceData matchStatsPersistenceData;
+	public HordePersistenceData hordePersistenceData;
+}

@@ -1,0 +1,125 @@
+using UnityEngine;
+
+public class PowerUpFactory {
+	private GameObject powerupContainer;
+
+	public MonoBehaviourList<PowerUp> elements = new MonoBehaviourList<PowerUp>();
+
+	public PowerUpFactory (Transform parentObject) {
+		this.powerupContainer = new GameObject("PowerUp");
+		this.powerupContainer.transform.parent = parentObject;
+	}
+	
+	/// <summary>
+	/// The type must be a key in powerUpTypes, or the lookup throws.
+	/// </summary>
+	public PowerUp Create (string _type, Vector2 _position) {
+
+		PowerUpData data = ConfigData.Instance.data.powerUpTypes[_type];
+
+		GameObject go = SingletonBehaviour<GameResources>.Instance.CreateInstanceByName(data.prefabName);
+		go.tag = "PowerUp";
+		go.name = "PowerUp " + _type;
+		go.transform.parent = this.powerupContainer.transform;
+		go.transform.localScale = new Vector3(data.scale, data.scale, data.scale);
+		// z places the power-up at its configured camera distance.
+		go.transform.position = new Vector3(_position.x, _position.y, data.cameraDistance);
+
+		PowerUp component = go.AddComponent<PowerUp>();
+		component.data = data;
+		component.factory = this;
+		component.dissapearAt = Time.time + data.secondsBeforeDissapearing;
+		
+		this.elements.Add(component);
+
+		if (data.movements != null) {
+			component.currentMovement = go.AddComponent<Movement>();
+			component.currentMovement.player = SingletonBehaviour<Match>.Instance.player;
+			component.currentMovement.Move(data.movements);
+		}
+
+		return component;
+	}
+
+	public void ExecutePowerUp(PowerUpData data) {
+		Vector3 pos = SingletonBehaviour<Match>.Instance.player.transform.position;
+		// Types are compared as enum names; any name not handled here does nothing.
+		if (data.type == PowerUpType.hitAllEnemies.ToString()) {
+			
+			SingletonBehaviour<Match>.Instance.enemyFactory.HurtAll(data.value);
+
+			SingletonBehaviour<Match>.Instance.bulletFactory.DestroyAll();
+
+			GameObject go = SingletonBehaviour<GameResources>.Instance.CreateInstance(GameResourceName.pfxHitAllEnemies, pos);
+			MonoBehaviour.Destroy(go, data.secondsItLasts);
+			SingletonBehaviour<AudioManager>.Instance.PlaySound(
+				SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxPowerUpDestroyAll));
+
+		} else if (data.type == PowerUpType.slowMotion.ToString()) {
+			SingletonBehaviour<Match>.Instance.player.powerUpsController.AddPowerUp(PowerUpType.slowMotion, data.secondsItLasts);
+			
+			GameObject go = SingletonBehaviour<GameResources>.Instance.CreateInstance(GameResourceName.pfxSlowMotion, pos);
+			go.GetComponent<PowerUpEffect>().Init(SingletonBehaviour<Match>.Instance.player, PowerUpType.slowMotion);
+			go.transform.SetParent(SingletonBehaviour<Match>.Instance.player.transform);
+			MonoBehaviour.Destroy(go, data.secondsItLasts);
+			SingletonBehaviour<AudioManager>.Instance.PlaySound(
+				SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxPowerUpSlowTimeHit));
+
+		} else if (data.type == PowerUpType.armor.ToString()) {
+			SingletonBehaviour<Match>.Instance.player.powerUpsController.AddPowerUp(PowerUpType.armor, data.secondsItLasts);
+			
+			GameObject go = SingletonBehaviour<GameResources>.Instance.CreateInstance(GameResourceName.pfxArmor, pos);
+			go.GetComponent<PowerUpEffect>().Init(SingletonBehaviour<Match>.Instance.player, PowerUpType.armor);
+			go.transform.SetParent(SingletonBehaviour<Match>.Instance.player.transform);
+			MonoBehaviour.Destroy(go, data.secondsItLasts);
+			SingletonBehaviour<AudioManager>.Instance.PlaySound(
+				SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxPowerUpShield));
+
+		} else if (data.type == PowerUpType.invincibility.ToString()) {
+			SingletonBehaviour<Match>.Instance.player.powerUpsController.AddPowerUp(PowerUpType.invincibility, data.secondsItLasts);
+
+			// do the audio special because if other powerup is used we need to stop this audio and play new one
+			AudioSource invincibilityAudioSource = SingletonBehaviour<AudioManager>.Instance.GetManagedAudioSource();
+			GameResourceAudioName invincibilitySFX = GameResourceAudioName.sfxPowerUpInvincibility;
+			bool invincibilityLoop = true;
+			
+			if (SingletonBehaviour<MatchUI>.HasInstance) {
+				VengeanceMode vengeanceController = SingletonBehaviour<MatchUI>.Instance.vengeanceMode;
+				if (vengeanceController.IsVengeanceActive && vengeanceController.IsVengeanceFinal) {
+					invincibilitySFX = GameResourceAudioName.sfxVengeanceFinal;
+					invincibilityLoop = false;
+				}
+			}
+			
+			SingletonBehaviour<AudioManager>.Instance.PlaySoundWithSource(
+				invincibilityAudioSource,
+				SingletonBehaviour<GameResources>.Instance.GetAudioClip(invincibilitySFX), 1, 1, 0, invincibilityLoop);
+	
+			// These handlers are never unsubscribed, so they build up with each invincibility
+			// pickup; the null check makes the later calls do nothing.
+			SingletonBehaviour<Match>.Instance.player.powerUpsController.OnPowerUpRemoved += delegate(PowerUpType type) {
+				if (invincibilityAudioSource != null) {
+					SingletonBehaviour<AudioManager>.Instance.RemoveManagedAudioSource(invincibilityAudioSource);
+					invincibilityAudioSource = null;
+				}
+			};
+			
+			Match.OnPauseToggle += delegate(bool paused) {
+				if(invincibilityAudioSource != null) {
+					if(paused) {
+						invincibilityAudioSource.Pause();
+					} else {
+						invincibilityAudioSource.UnPause();
+					}
+				}
+			};
+
+			GameObject go = SingletonBehaviour<GameResources>.Instance.CreateInstance(GameResourceName.pfxInvincibility, pos);
+			go.GetComponent<PowerUpEffect>().Init(SingletonBehaviour<Match>.Instance.player, PowerUpType.invincibility);
+			go.transform.SetParent(SingletonBehaviour<Match>.Instance.player.transform);
+			// The effect is also destroyed early by PowerUpEffect when the power-up is removed.
+			MonoBehaviour.Destroy(go, data.secondsItLasts);
+
+		}
+	}
+}
