@@ -141,7 +141,7 @@ public class Bullet : MonoBehaviour
 
                         if (data.damage != 0)
                         {
-                            p.Hurt(data.damage, this.gameObject.name);
+                            p.Hurt(data.damage, this.gameObject.name, true);
                         }
                     }
 

@@ -23,7 +23,8 @@ public class CustomizeItemData
 		if (!SingletonBehaviour<GameResources>.Instance.HasPrefab(iconPrefab))
 			throw new Exception("invalid iconPrefab: "+iconPrefab);
 
-		if (!SingletonBehaviour<GameResources>.Instance.HasPrefab(itemPrefab))
+		// An empty sword itemPrefab keeps the character's own sword.
+		if (!(itemPrefab == string.Empty && type == CustomizeItemCategory.sword.ToString()) && !SingletonBehaviour<GameResources>.Instance.HasPrefab(itemPrefab))
 			throw new Exception("invalid itemPrefab: "+itemPrefab);
 
         if (canBeEarnedAt != null)

@@ -446,7 +446,7 @@ public class Enemy : MonoBehaviour {
         if (other.gameObject.CompareTag("Player") && !IsHurt()) {
             Player player = other.gameObject.GetComponent<Player>();
             
-            player.Hurt(data.weapon.damage, this.gameObject.name);
+            player.Hurt(data.weapon.damage, this.gameObject.name, false);
         }
     }
 

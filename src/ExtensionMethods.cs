@@ -68,7 +68,7 @@ public static class StringExtensionMethods
 	/// Parses by trial and catches all failures; numeric strings parse too, even when they match no
 	/// defined value.
 	/// </summary>
-	public static bool IsPartOfEnum<T> (this string value, bool ignoreCase)
+	public static bool IsPartOfEnum<T> (this string value, bool ignoreCase = false)
 	{
 		try {
 			T enumName = value.ToEnum<T>(ignoreCase);

@@ -77,7 +77,7 @@ public class GameContinueUI : SingletonBehaviour<GameContinueUI> {
 	/// hides the upsell once continues no longer need an ad.
 	/// </summary>
 	public void UpdateUpsellAndContinueButtonText() {
-		continueButtonText.text = Translator.Instance.Translate(IsAdContinue() ? Translator.TranslatorKeys.GameContinueAdContinues : Translator.TranslatorKeys.GameContinueCharacterContinues, MetaGame.Instance.currentCharacterData.name);
+		continueButtonText.text = Translator.Instance.Translate(IsAdContinue() ? Translator.TranslatorKeys.AdContinueButtonText : Translator.TranslatorKeys.GameContinueButtonText, MetaGame.Instance.currentCharacterData.name);
 		noAdsUpsell.SetActive(IsAdContinue());
 	}
 

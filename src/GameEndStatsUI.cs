@@ -100,7 +100,7 @@ public class GameEndStatsUI : SingletonBehaviour<GameEndStatsUI> {
 
 		StartCoroutine(CoinsConversionCoroutine());
 
-		bestComboText.text = Translator.Instance.Translate(Translator.TranslatorKeys.GameEndStatsBestCombo, matchStats.longestCombo.ToString("n0"));
+		bestComboText.text = Translator.Instance.Translate(Translator.TranslatorKeys.GameEndStatsLongestCombo, matchStats.longestCombo.ToString("n0"));
 
 		// Watch Ad Button
 		watchAdButton.onClick.AddListener(WatchAdButtonClicked);

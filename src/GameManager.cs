@@ -152,6 +152,10 @@ public class GameManager : SingletonBehaviour<GameManager>
 		loaderObject.SetText("Processing...");
 
 		yield return StartCoroutine(GameResources.Instance.PreLoad());
+		// The validators check prefab names, which GameResources knows only after PreLoad.
+		StageManager.ValidateConfigData();
+		HordeType.ValidateConfigData();
+		CustomizeItemData.ValidateConfigData();
 		
 		Camera.main.orthographicSize = ConfigData.Instance.data.cameraOrthographicSize;
 		Camera.main.transform.position = ConfigData.Instance.data.cameraPosition;

@@ -123,7 +123,7 @@ public class GameStartUI : SingletonBehaviour<GameStartUI>
 
 	void UpdateRecordButtonAppearance(bool isOn)
 	{
-		var key = isOn ? Translator.TranslatorKeys.RecordStop : Translator.TranslatorKeys.RecordStart;
+		var key = isOn ? Translator.TranslatorKeys.RecordOff : Translator.TranslatorKeys.RecordOn;
 		replayKitText.text = Translator.Instance.Translate(key);
 	}
 

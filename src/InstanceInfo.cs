@@ -134,7 +134,7 @@ public class InstanceInfo
         string bundlePrefix = PlatformVersionSuffix;
 
         Version = PlatformIndependentVersion + bundlePrefix;
-        SemanticVersion = SemVersion.Parse(PlatformIndependentVersion, false);
+        SemanticVersion = SemVersion.Parse(PlatformIndependentVersion, SemVersionStyles.Any);
 
         IsFirstInstall = string.IsNullOrEmpty(UserID);
         if (IsFirstInstall)

@@ -17,7 +17,7 @@ public class QuestGetCombosOfSize : QuestBase {
 	/// </summary>
 	public override string GetDescription()
 	{	
-		return Translator.Instance.Translate((int.Parse(data.config.parameters[0]) == 1)? Translator.TranslatorKeys.QuestGetComboOfSize : Translator.TranslatorKeys.QuestGetCombosOfSize, 
+		return Translator.Instance.Translate((int.Parse(data.config.parameters[0]) == 1)? Translator.TranslatorKeys.QuestGetOneComboOfSize : Translator.TranslatorKeys.QuestGetCombosOfSize, 
 			new string[]{ data.config.parameters[1].ToString(), data.config.parameters[0].ToString()});		
 	}
 

@@ -16,7 +16,7 @@ public class QuestUpgradeSkills : QuestBase {
 	/// </summary>
 	public override string GetDescription()
 	{	
-		return Translator.Instance.Translate((int.Parse(data.config.parameters[0]) == 1)? Translator.TranslatorKeys.QuestUpgradeSkill : Translator.TranslatorKeys.QuestUpgradeSkills, 
+		return Translator.Instance.Translate((int.Parse(data.config.parameters[0]) == 1)? Translator.TranslatorKeys.QuestUpgradeOneSkill : Translator.TranslatorKeys.QuestUpgradeSkills, 
 			new string[]{ data.config.parameters[0].ToString()});		
 	}
 

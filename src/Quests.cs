@@ -49,6 +49,7 @@ public class Quests : SingletonBehaviour<Quests>
 
 		private void Start ()
 		{
+				ValidateConfigData ();
 				this.metagameData = MetaGame.Instance.GetQuestsMetagameData ();
 				if (this.metagameData == null) {
 						this.metagameData = new QuestsMetagameData ();

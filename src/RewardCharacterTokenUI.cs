@@ -20,7 +20,7 @@ public class RewardCharacterTokenUI : RewardBaseUI {
 
 		// The key depends on the count so that 1 token and several tokens each read as proper
 		// grammar.
-		titleText.text = Translator.Instance.Translate(numTokens == 1 ? Translator.TranslatorKeys.QuestRewardCharacterToken : Translator.TranslatorKeys.QuestRewardCharacterTokens,
+		titleText.text = Translator.Instance.Translate(numTokens == 1 ? Translator.TranslatorKeys.ShrineTokenRewardTitle : Translator.TranslatorKeys.ShrineManyTokensRewardTitle,
 		characterPrettyName, 
 		numTokens.ToString());
 

@@ -9,7 +9,7 @@ public class RewardItemTokenUI : RewardBaseUI
 		ActivateChild(itemToken);
 
 		string itemName = Translator.Instance.TranslateDictionaryElement(Translator.TranslatorDictionaryKeys.ItemName, itemToken);
-		titleText.text = Translator.Instance.Translate(numTokens == 1 ? Translator.TranslatorKeys.ShrineTokenRewardTitle : Translator.TranslatorKeys.ShrineTokenRewardTitlePlural, itemName, numTokens.ToString());
+		titleText.text = Translator.Instance.Translate(numTokens == 1 ? Translator.TranslatorKeys.ShrineTokenRewardTitle : Translator.TranslatorKeys.ShrineManyTokensRewardTitle, itemName, numTokens.ToString());
 
 		// Checked after the token was already added by the caller, so the counts shown include
 		// this reward.

@@ -92,7 +92,7 @@ public class SignInToSocialOnBoot : MonoBehaviour
 		DefaultPopup questionPopup = UIManager.Instance.InstantiateQuestionPopup(Translator.TranslatorKeys.CloudSaveDevUsername, choice =>
 		{
 			doneAskingUsername = true;
-			if (choice != ConfirmationPopup.Choice.Positive)
+			if (choice != ConfirmationPopup.Choice.Yes)
 			{
 				wantsUsername = false;
 			}

@@ -27,7 +27,7 @@ public class SkillTypes {
 		return new List<string>() { SkillTypes.moveSpeed, SkillTypes.attackSpeed, SkillTypes.swordSize, SkillTypes.finalSwordSize, SkillTypes.initialHealth, SkillTypes.thiefRadius }.GetEnumerator();
 	}
 
-	public static string GetTitle(string type, string characterName) {
+	public static string GetTitle(string type, string characterName = "") {
 		Translator.TranslatorKeys key = Translator.TranslatorKeys.SkillMoveSpeed;
 
 		switch(type) {

@@ -64,7 +64,7 @@ public class StagesUI : SingletonBehaviour<StagesUI> {
 			Destroy( this.gameObject);
 			MainMenuUI.InstantiateScreen();
 			ScreenTransitions.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade);
-		}, delay: 0.15f);
+		}, seconds: 0.15f);
 	}
 
 	private void ContinueButtonClicked() {
@@ -80,7 +80,7 @@ public class StagesUI : SingletonBehaviour<StagesUI> {
 		ScreenTransitions.Instance.FadeIn(ScreenTransitions.ScreenTransitionType.fade, () => {
 			Match.InstantiateNewMatch( StageManager.StageGroup.autoselectFromLatestSelected);
 			Destroy( this.gameObject);
-		}, delay: 0.15f);
+		}, seconds: 0.15f);
 	}
 
 	private void OnItemChanged(string stageName) {

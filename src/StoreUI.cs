@@ -181,7 +181,7 @@ public class StoreUI : SingletonBehaviour<StoreUI> {
 				MainMenuUI.InstantiateScreen();
 			}
 			ScreenTransitions.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade);
-		}, delay: 0.15f);
+		}, seconds: 0.15f);
 	}
 
 	private void OnCharacterChanged( string characterName ) {

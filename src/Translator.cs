@@ -339,6 +339,8 @@ public class Translator {
 
 		SignedIn,
 		SignedOut,
+		SignIn,
+		SignOut,
 		PleaseWait,
 		YouCouldNotBeSignedIn,
 		YouCouldNotBeSignedInContinue,

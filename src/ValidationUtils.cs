@@ -13,7 +13,7 @@ public static class ValidationUtils
 			throw new MissingFieldException("QuestKillEnemiesWhileUsingPowerup requires questIconPrefab - " + thingName);		
 		}
 		// NONE is the lookup result for a name that is not registered.
-		if(GameResources.Instance.GetGameResourceEnumByName(iconPrefabName) == GameResourceEnum.NONE)
+		if(GameResources.Instance.GetGameResourceEnumByName(iconPrefabName) == GameResourceName.none)
 		{
 			throw new MissingFieldException("QuestKillEnemiesWhileUsingPowerup could not find questIconPrefab " + iconPrefabName + " - " + thingName);		
 		}

@@ -1,0 +1,88 @@
+// Stands in for the Unity engine: Social and its platform interfaces. The default platform is a local stand-in
+// for the sign-in service: Authenticate signs a local user in and calls back true, reports are recorded and
+// succeed, and the Show...UI calls only log.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.SocialPlatforms {
+	public interface IUserProfile {
+		string id { get; }
+	}
+
+	public interface ILocalUser : IUserProfile {
+		bool authenticated { get; }
+		void Authenticate(Action<bool> callback);
+	}
+
+	public interface ISocialPlatform {
+		ILocalUser localUser { get; }
+		void ReportScore(long score, string board, Action<bool> callback);
+		void ReportProgress(string achievementID, double progress, Action<bool> callback);
+		void ShowAchievementsUI();
+		void ShowLeaderboardUI();
+	}
+
+	/// <summary>The local platform (Unity's default); a service's stand-in may derive from it.</summary>
+	public class Local : ISocialPlatform {
+		sealed class User : ILocalUser {
+			public bool authenticated { get; set; }
+			public string id => authenticated ? "local-user" : "0";
+
+			public void Authenticate(Action<bool> callback) {
+				authenticated = true;
+				Debug.Log("Social: local user signed in");
+				callback?.Invoke(true);
+			}
+		}
+
+		readonly User user = new User();
+
+		/// <summary>Every score ("score BOARD VALUE") and achievement progress ("progress ID VALUE") reported.</summary>
+		public readonly List<string> Reports = new List<string>();
+
+		public ILocalUser localUser => user;
+
+		public void SignOut() {
+			user.authenticated = false;
+			Debug.Log("Social: local user signed out");
+		}
+
+		internal void Reset() {
+			user.authenticated = false;
+			Reports.Clear();
+		}
+
+		public void ReportScore(long score, string board, Action<bool> callback) => Report("score " + board + " " + score, callback);
+		public void ReportProgress(string achievementID, double progress, Action<bool> callback) => Report("progress " + achievementID + " " + progress, callback);
+
+		void Report(string report, Action<bool> callback) {
+			Reports.Add(report);
+			Debug.Log("Social: " + report);
+			callback?.Invoke(true);
+		}
+
+		public void ShowAchievementsUI() => Debug.Log("Social: ShowAchievementsUI");
+		public void ShowLeaderboardUI() => Debug.Log("Social: ShowLeaderboardUI");
+	}
+}
+
+namespace UnityEngine.SocialPlatforms.GameCenter {
+	// Imported by the game, nothing in it is used.
+	internal static class GameCenterPlatform { }
+}
+
+namespace UnityEngine {
+	using UnityEngine.SocialPlatforms;
+
+	public static class Social {
+		public static ISocialPlatform Active { get; set; } = new Local();
+		public static ILocalUser localUser => Active.localUser;
+		public static void ReportScore(long score, string board, Action<bool> callback) => Active.ReportScore(score, board, callback);
+		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => Active.ReportProgress(achievementID, progress, callback);
+		public static void ShowAchievementsUI() => Active.ShowAchievementsUI();
+		public static void ShowLeaderboardUI() => Active.ShowLeaderboardUI();
+
+		/// <summary>For Engine.Reset: the local user signed out, no reports.</summary>
+		internal static void ResetState() => (Active as Local)?.Reset();
+	}
+}

@@ -1,0 +1,27 @@
+// Stands in for the Unity UI library: UnityEvent and UnityAction (real listener lists).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events {
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+
+	public abstract class UnityEventBase {
+		internal readonly List<Delegate> calls = new List<Delegate>();
+		public void RemoveAllListeners() => calls.Clear();
+	}
+
+	public class UnityEvent : UnityEventBase {
+		public void AddListener(UnityAction call) => calls.Add(call);
+		public void Invoke() {
+			foreach (UnityAction call in calls.ToArray()) call();
+		}
+	}
+
+	public abstract class UnityEvent<T0> : UnityEventBase {
+		public void AddListener(UnityAction<T0> call) => calls.Add(call);
+		public void Invoke(T0 arg0) {
+			foreach (UnityAction<T0> call in calls.ToArray()) call(arg0);
+		}
+	}
+}
