@@ -35,5 +35,12 @@ public enum GameResourceName
 	trailDefault,
 	trailFire,
 	trailLeaf,
-	trailRainbow
+	trailRainbow,
+	bear,
+	enemy,
+	enemyWeapon,
+	bullet,
+	loot,
+	powerUp,
+	stageIcon
 }
