@@ -14,7 +14,7 @@ public static class Program
 	public static void RegisterScenes()
 	{
 		// Loads the game's assembly, where prefab files find their scripts by name.
-		System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GameManager).TypeHandle);
+		_ = typeof(GameManager).Assembly;
 		Engine.RegisterScene(0, "Loading", () => Spawn("Prefabs/UI/LoadingController"));
 		Engine.RegisterScene(1, "Game", () => Array.ForEach(managers, name => Spawn("Prefabs/Scene/" + name)));
 	}

@@ -12,6 +12,7 @@ using UnityEngine.UI;
 namespace UnityEngine {
 	public static class Device {
 		static readonly string[] worldTags = { "Player", "Enemy", "Loot", "PowerUp", "Bullet" };
+		static HashSet<Text> labels;
 
 		/// <summary>Runs the commands until "quit", the end of input or the game quits.</summary>
 		public static void RunCommands(TextReader input, TextWriter output) {
@@ -64,14 +65,27 @@ namespace UnityEngine {
 
 		static string Flat(string text) => text.Trim().Replace("\r", "").Replace("\n", " | ");
 
-		static string Label(GameObject g) => string.Join(" / ", Below(g).SelectMany(d => d.GetComponents<Text>()).Select(t => Flat(t.text)).Where(s => s != ""));
+		/// <summary>The texts below a button, else a text beside it named after it (playButton: playButtonText), as blank
+		/// placeholders for a button and its text field come out.</summary>
+		static IEnumerable<Text> LabelTexts(GameObject g) {
+			var below = Below(g).SelectMany(d => d.GetComponents<Text>()).ToList();
+			if (below.Count > 0 || g.transform.parentT == null) return below;
+			string stem = g.name.EndsWith("Button") ? g.name.Substring(0, g.name.Length - 6) : g.name;
+			return g.transform.parentT.children.Select(t => t.gameObject)
+				.Where(s => s != g && s.activeInHierarchy && s.name.StartsWith(stem) && s.name.EndsWith("Text")).SelectMany(s => s.GetComponents<Text>());
+		}
+
+		static string Label(GameObject g) => string.Join(" / ", LabelTexts(g).Select(t => Flat(t.text)).Where(s => s != ""));
 
 		static bool Clickable(GameObject g) =>
 			g.GetComponents<Selectable>().Any(s => s.interactable && s.enabled && (s is Button || s is Toggle)) || g.GetComponent<IPointerDownHandler>() != null;
 
-		/// <summary>The topmost (last drawn) clickable object with that name or label, else an OnGUI button.</summary>
+		/// <summary>The topmost (last drawn) clickable object with that name or label, else the nearest one around a text
+		/// that reads so (a card's full-area button), else an OnGUI button.</summary>
 		static string Click(string name) {
 			GameObject target = Roots().SelectMany(Below).LastOrDefault(g => Clickable(g) && (g.name == name || Label(g) == name));
+			Text text = target == null ? Live<Text>().LastOrDefault(t => Flat(t.text) == name) : null;
+			for (Transform t = text?.transform; t != null && target == null; t = t.parentT) target = Below(t.gameObject).FirstOrDefault(Clickable);
 			if (target != null) {
 				foreach (IPointerDownHandler h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(new PointerEventData());
 				foreach (Toggle t in target.GetComponents<Toggle>()) t.isOn = !t.isOn;
@@ -108,6 +122,7 @@ namespace UnityEngine {
 		/// labels and buttons; then the world's tagged objects with their positions.</summary>
 		static string Show() {
 			var sb = new StringBuilder("--- screen at " + Time.unscaledTime.ToString("0.00", CultureInfo.InvariantCulture) + " s\n");
+			labels = new HashSet<Text>(Roots().SelectMany(Below).Where(Clickable).SelectMany(LabelTexts));
 			foreach (GameObject root in Roots()) Screens(root, sb);
 			foreach (string s in GUI.Labels) sb.Append("gui \"" + Flat(s) + "\"\n");
 			foreach (string s in GUI.Buttons) sb.Append("gui [" + s + "]\n");
@@ -141,7 +156,7 @@ namespace UnityEngine {
 			} else if (s != null) {
 				sb.Append("  (disabled " + g.name + ") \"" + Label(g) + "\"\n");
 			} else {
-				foreach (Text t in g.GetComponents<Text>()) if (t.text != "") sb.Append("  \"" + Flat(t.text) + "\"\n");
+				foreach (Text t in g.GetComponents<Text>()) if (t.text != "" && !labels.Contains(t)) sb.Append("  \"" + Flat(t.text) + "\"\n");
 				foreach (Transform t in g.transform.children.ToArray()) if (t.gameObject.activeInHierarchy) Items(t.gameObject, sb);
 			}
 		}

@@ -48,6 +48,7 @@ namespace UnityEngine {
 			Input.ResetState();
 			GUI.ResetState();
 			Social.ResetState();
+			Random.ResetState();
 		}
 
 		/// <summary>What Application.LoadLevel(index or name) builds, after destroying every object not kept by DontDestroyOnLoad.</summary>

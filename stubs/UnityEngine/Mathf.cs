@@ -30,7 +30,10 @@ namespace UnityEngine {
 	}
 
 	public static class Random {
-		static readonly System.Random rng = new System.Random();
+		static System.Random rng = new System.Random(0);
+
+		/// <summary>Engine.Reset starts every run on the same sequence, so runs repeat.</summary>
+		internal static void ResetState() => rng = new System.Random(0);
 
 		/// <summary>min and max both included.</summary>
 		public static float Range(float min, float max) => min + (max - min) * (float)rng.NextDouble();
