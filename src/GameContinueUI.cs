@@ -150,6 +150,7 @@ public class GameContinueUI : SingletonBehaviour<GameContinueUI> {
 
 	private void OnCharacterChanged(string characterName) {
 		MetaGame.Instance.character = characterName;
+		UpdateUpsellAndContinueButtonText();
 	}
 
 #endregion

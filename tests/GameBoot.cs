@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 public static class GameBoot
@@ -20,6 +21,9 @@ public static class GameBoot
 		Environment.SetEnvironmentVariable("GAME_LOOPBACK", loopback);
 		profile ??= NewProfile();
 		Engine.Reset(profile);
+		// A new app start: the game's plain statics start fresh, as in a new process.
+		typeof(Translator).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(DataAntiCheating).GetField("isCheating", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		Log.Clear();
 		Application.logMessageReceived += (condition, stackTrace, type) => Log.Add(type + ": " + condition);
 		Program.RegisterScenes();
@@ -30,9 +34,13 @@ public static class GameBoot
 	/// <summary>Runs frames until done() holds or the seconds pass; returns done().</summary>
 	public static bool RunUntil(Func<bool> done, float seconds = 60)
 	{
-		for (float t = 0; t < seconds && !done(); t += 1 / 60f)
+		for (float t = 0; t <= seconds; t += 1 / 60f)
+		{
+			if (done())
+				return true;
 			Engine.Frame();
-		return done();
+		}
+		return false;
 	}
 
 	/// <summary>Boots a fresh profile, plays nothing, and waits for the tutorial match to start.</summary>

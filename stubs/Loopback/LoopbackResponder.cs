@@ -15,16 +15,16 @@ public class LoopbackResponder {
 		listener = new HttpListener();
 		listener.Prefixes.Add(url + "/");
 		listener.Start();
-		Serve();
+		_ = Serve(); // a Task, not async void: a test's sync context would wait for it to end
 		return url;
 	}
 
 	public void Stop() => listener.Close();
 
-	async void Serve() {
+	async System.Threading.Tasks.Task Serve() {
 		try {
 			while (true) {
-				var context = await listener.GetContextAsync();
+				var context = await listener.GetContextAsync().ConfigureAwait(false);
 				context.Response.StatusCode = context.Request.HttpMethod == "GET" ? 200 : 405;
 				context.Response.Headers["Date"] = DateTime.UtcNow.ToString("R");
 				context.Response.Close();

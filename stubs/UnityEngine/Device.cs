@@ -20,6 +20,8 @@ namespace UnityEngine {
 				output.Write(Execute(line));
 				output.Flush();
 			}
+			// The app quits: as in Unity, every object gets OnApplicationQuit.
+			foreach (GameObject g in Object.FindObjectsOfType(typeof(GameObject))) g.SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
 		}
 
 		/// <summary>One command; returns what it prints (the screen, or an error line).</summary>

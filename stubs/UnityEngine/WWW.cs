@@ -39,8 +39,8 @@ namespace UnityEngine {
 
 		async Task Send(HttpRequestMessage request) {
 			try {
-				using HttpResponseMessage response = await client.SendAsync(request);
-				body = await response.Content.ReadAsByteArrayAsync();
+				using HttpResponseMessage response = await client.SendAsync(request).ConfigureAwait(false);
+				body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
 				headers["STATUS"] = $"HTTP/{response.Version} {(int)response.StatusCode} {response.ReasonPhrase}";
 				foreach (var h in response.Headers) headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
 				foreach (var h in response.Content.Headers) headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);

@@ -19,7 +19,9 @@ namespace UnityEngine.UI {
 	}
 
 	public class Text : Graphic {
-		public string text = "";
+		[SerializeField] string m_Text = "";
+		/// <summary>Null reads back as "", as in Unity.</summary>
+		public string text { get => m_Text; set => m_Text = value ?? ""; }
 	}
 
 	public class Selectable : MonoBehaviour {

@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text.Json;
+using Xunit;
+
+/// <summary>The player's saved progress, through the screens and systems that read and write it.</summary>
+public class MetaGameTests {
+	const string TutorialDone = "\"isCompletedTutorial\":true,\"isFirstPlayDone\":true";
+	const int MinutesBetweenAdsShrine = 30; // general.bytes
+
+	/// <summary>A profile folder whose save (GameManager's key "metagame") holds this JSON, as an earlier run left it.</summary>
+	static string Profile(string metagame) {
+		string folder = GameBoot.NewProfile();
+		var prefs = new Dictionary<string, string> { ["metagame"] = "s:" + metagame };
+		File.WriteAllText(Path.Combine(folder, "PlayerPrefs.json"), JsonSerializer.Serialize(prefs));
+		return folder;
+	}
+
+	static void BootToMenu(string profile) {
+		GameBoot.Start(profile);
+		Assert.True(GameBoot.RunUntil(() => MainMenuUI.HasInstance, 10));
+	}
+
+	static void Click(string name) {
+		Assert.Equal("", GameBoot.Device("click " + name));
+		GameBoot.Device("wait 2");
+	}
+
+	static string Screen() => GameBoot.Device("screen");
+
+	/// <summary>From the main menu: the first stage, the current character.</summary>
+	static void StartMatch() {
+		Click("Play");
+		Click("continueButton");
+		Click("Start");
+		Assert.True(GameBoot.RunUntil(() => UnityEngine.Object.FindObjectOfType<Player>() != null, 5));
+	}
+
+	/// <summary>A pending free shrine (the app closed while its ad played), the ad last used that long ago.</summary>
+	static string FreeShrineProfile(double minutesSinceAd, int ninjaTokens = 0) {
+		string lastAd = DateTime.Now.AddMinutes(-minutesSinceAd).ToString(CultureInfo.InvariantCulture);
+		return Profile("{" + TutorialDone + ",\"latestShrineAdsUsageTime\":\"" + lastAd + "\",\"keepState\":{\"type\":\"freeShrine\"},"
+			+ "\"characters\":{\"smallNinja\":{\"skills\":{\"numTokens\":" + ninjaTokens + "}}}}");
+	}
+
+	static void BootToShrine(string profile) {
+		GameBoot.Start(profile);
+		Assert.True(GameBoot.RunUntil(() => ShrineUI.HasInstance, 10));
+		GameBoot.Device("wait 1");
+	}
+
+	[Fact]
+	public void AnUpgradeBoughtInTheDojoSurvivesAReloadOfTheProfile() {
+		string profile = Profile("{" + TutorialDone + ",\"isUpgradesTutorialDone\":true,\"cash\":1000}");
+		BootToMenu(profile);
+		Click("Dojo");
+		Assert.DoesNotContain("\"1/3\"", Screen());
+		Click("Upgrade"); // the last card: Loot reach, 100 coins
+		Assert.Contains("\"900\"", Screen());
+
+		BootToMenu(profile);
+		Click("Dojo");
+		string dojo = Screen();
+		Assert.Contains("\"900\"", dojo);
+		Assert.Contains("\"1/3\"", dojo);
+	}
+
+	[Fact]
+	public void TheLastTokenFromTheShrineUnlocksTheCharacterAndAnnouncesIt() {
+		BootToShrine(FreeShrineProfile(MinutesBetweenAdsShrine + 1, ninjaTokens: 9));
+		Click("Free gift"); // the first ad payout: one character token, the only one the config allows is Little Ninja's
+		GameBoot.Device("wait 4");
+		string screen = Screen();
+		Assert.Contains("\"New bear unlocked!\"", screen);
+		Assert.Contains("\"Little Ninja\"", screen);
+		Assert.Contains(GameBoot.Log, l => l.Contains("bear_unlock") && l.Contains("smallNinja"));
+	}
+
+	[Fact]
+	public void TheShrineAdGivesAgainOnlyAfterTheConfiguredMinutes() {
+		BootToShrine(FreeShrineProfile(MinutesBetweenAdsShrine - 1));
+		Click("Free gift");
+		Assert.Contains("[donateButton] \"Free gift\"", Screen());
+		Assert.DoesNotContain(GameBoot.Log, l => l.Contains("shrine_pull_free"));
+
+		BootToShrine(FreeShrineProfile(MinutesBetweenAdsShrine + 1));
+		Click("Free gift");
+		Assert.DoesNotContain("[donateButton]", Screen());
+		Assert.Contains(GameBoot.Log, l => l.Contains("shrine_pull_free"));
+	}
+
+	[Fact]
+	public void ATamperedValueInAMatchStopsSaving() {
+		string profile = Profile("{" + TutorialDone + "}");
+		BootToMenu(profile);
+		StartMatch(); // the first game started is saved
+		// A memory editor raises the player's health behind the guard's back; the next hit finds it.
+		typeof(Player).GetField("_health", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(UnityEngine.Object.FindObjectOfType<Player>(), 999f);
+		Assert.True(GameBoot.RunUntil(() => GameBoot.Log.Exists(l => l.Contains("tried to cheat")), 30));
+		Click("pauseButton"); // under the cheat popup, which has no button
+		Click("Quit");
+		StartMatch(); // the second is not
+
+		BootToMenu(profile);
+		Assert.Contains("Log: Phantasm: Set num_games_started = 1", GameBoot.Log);
+	}
+
+	[Fact]
+	public void AProfileNamingWhatTheConfigLacksStillBootsAndPlays() {
+		BootToMenu(Profile("{" + TutorialDone + ",\"character\":\"ghostBear\",\"latestCharacterUsedToStartMatch\":\"ghostBear\","
+			+ "\"latestSelectedStage\":\"moonStage\",\"powerupAtGameStart\":\"laser\",\"characters\":{\"bear\":{\"items\":{\"sword\":\"laserSword\"}}}}"));
+		StartMatch();
+		Assert.Contains(GameBoot.Log, l => l.Contains("game_starts") && l.Contains("[bear_used, bear]"));
+		Assert.DoesNotContain(GameBoot.Log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
+	}
+
+	[Fact]
+	public void AnUnreadableSaveStartsANewProfileInTheTutorial() {
+		GameBoot.Start(Profile("{\"cash\":1000,\"isCompletedTutorial\":tr"));
+		Assert.True(GameBoot.RunUntil(() => Match.HasInstance, 10));
+		Assert.Contains(GameBoot.Log, l => l.StartsWith("Error") && l.Contains("unreadable save"));
+		Assert.Contains("Log: Phantasm: Set coin_balance = 0", GameBoot.Log);
+	}
+}
