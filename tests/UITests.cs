@@ -50,12 +50,8 @@ public class UITests
 	[Fact]
 	public void MultiStepMessageShowsItsStepsInTurnThenCallsBack()
 	{
-		// Three unlocked bears: the main menu explains the character limit in two steps, marked done by the callback.
-		BootMenu(() => {
-			System.IO.File.WriteAllText("/work/main/scratch/tui/dbg.txt", string.Join(",", MetaGame.Instance.GetLockedCharacters()) + " | " + string.Join(",", ConfigData.Instance.data.characters.Keys) + " | " + MetaGame.Instance.numUnlockedCharacters + " | " + string.Join(",", System.Linq.Enumerable.Select(ConfigData.Instance.data.characters, kv => kv.Key + "=" + kv.Value.numTokensToUnlock + "/" + MetaGame.Instance.GetCharacterSkill(kv.Key, SkillTypes.numTokens) + "/" + MetaGame.Instance.GetCharacterSkill(kv.Key, SkillTypes.isUnlocked))));
-			foreach (string bear in MetaGame.Instance.GetLockedCharacters().GetRange(0, 2))
-				MetaGame.Instance.AddManyCharacterTokens(bear, 1000);
-		});
+		// Three bears or more unlocked: the main menu explains the character limit in two steps, marked done by the callback.
+		BootMenu(() => MetaGame.Instance.GetLockedCharacters().ForEach(bear => MetaGame.Instance.AddManyCharacterTokens(bear, 1000)));
 		GameObject layer = UIManager.Instance.tutorialPopups;
 		Assert.Contains("A fallen bear can't fight again in the same game.", Screen());
 		Assert.True(layer.activeSelf);
