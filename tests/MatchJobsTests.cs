@@ -7,16 +7,11 @@ using UnityEngine;
 using Xunit;
 
 public class MatchJobsTests {
-	const string TutorialDone = "\"isCompletedTutorial\":true,\"isFirstPlayDone\":true";
-
 	static Match match => Match.Instance;
 
 	/// <summary>Boots a profile whose save holds the tutorial done plus the given JSON fields, and waits for the main menu.</summary>
 	static void BootMenu(string fields = "") {
-		string folder = GameBoot.NewProfile();
-		var prefs = new Dictionary<string, string> { ["metagame"] = "s:{" + TutorialDone + fields + "}" };
-		File.WriteAllText(Path.Combine(folder, "PlayerPrefs.json"), JsonSerializer.Serialize(prefs));
-		GameBoot.Start(folder);
+		GameBoot.Start(GameBoot.Profile("{" + GameBoot.TutorialDone + fields + "}"));
 		Assert.True(Settle(() => MainMenuUI.HasInstance));
 	}
 

@@ -8,21 +8,8 @@ using Xunit;
 
 /// <summary>The player's saved progress, through the screens and systems that read and write it.</summary>
 public class MetaGameTests {
-	const string TutorialDone = "\"isCompletedTutorial\":true,\"isFirstPlayDone\":true";
+	const string TutorialDone = GameBoot.TutorialDone;
 	const int MinutesBetweenAdsShrine = 30; // general.bytes
-
-	/// <summary>A profile folder whose save (GameManager's key "metagame") holds this JSON, as an earlier run left it.</summary>
-	static string Profile(string metagame) {
-		string folder = GameBoot.NewProfile();
-		var prefs = new Dictionary<string, string> { ["metagame"] = "s:" + metagame };
-		File.WriteAllText(Path.Combine(folder, "PlayerPrefs.json"), JsonSerializer.Serialize(prefs));
-		return folder;
-	}
-
-	static void BootToMenu(string profile) {
-		GameBoot.Start(profile);
-		Assert.True(GameBoot.RunUntil(() => MainMenuUI.HasInstance, 10));
-	}
 
 	static void Click(string name) {
 		Assert.Equal("", GameBoot.Device("click " + name));
@@ -42,7 +29,7 @@ public class MetaGameTests {
 	/// <summary>A pending free shrine (the app closed while its ad played), the ad last used that long ago.</summary>
 	static string FreeShrineProfile(double minutesSinceAd, int ninjaTokens = 0) {
 		string lastAd = DateTime.Now.AddMinutes(-minutesSinceAd).ToString(CultureInfo.InvariantCulture);
-		return Profile("{" + TutorialDone + ",\"latestShrineAdsUsageTime\":\"" + lastAd + "\",\"keepState\":{\"type\":\"freeShrine\"},"
+		return GameBoot.Profile("{" + TutorialDone + ",\"latestShrineAdsUsageTime\":\"" + lastAd + "\",\"keepState\":{\"type\":\"freeShrine\"},"
 			+ "\"characters\":{\"smallNinja\":{\"skills\":{\"numTokens\":" + ninjaTokens + "}}}}");
 	}
 
@@ -54,14 +41,14 @@ public class MetaGameTests {
 
 	[Fact]
 	public void AnUpgradeBoughtInTheDojoSurvivesAReloadOfTheProfile() {
-		string profile = Profile("{" + TutorialDone + ",\"isUpgradesTutorialDone\":true,\"cash\":1000}");
-		BootToMenu(profile);
+		string profile = GameBoot.Profile("{" + TutorialDone + ",\"isUpgradesTutorialDone\":true,\"cash\":1000}");
+		GameBoot.BootToMenu(profile);
 		Click("Dojo");
 		Assert.DoesNotContain("\"1/3\"", Screen());
 		Click("Upgrade"); // the last card: Loot reach, 100 coins
 		Assert.Contains("\"900\"", Screen());
 
-		BootToMenu(profile);
+		GameBoot.BootToMenu(profile);
 		Click("Dojo");
 		string dojo = Screen();
 		Assert.Contains("\"900\"", dojo);
@@ -94,8 +81,8 @@ public class MetaGameTests {
 
 	[Fact]
 	public void ATamperedValueInAMatchStopsSaving() {
-		string profile = Profile("{" + TutorialDone + "}");
-		BootToMenu(profile);
+		string profile = GameBoot.Profile("{" + TutorialDone + "}");
+		GameBoot.BootToMenu(profile);
 		StartMatch(); // the first game started is saved
 		// A memory editor raises the player's health behind the guard's back; the next hit finds it.
 		typeof(Player).GetField("_health", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(UnityEngine.Object.FindObjectOfType<Player>(), 999f);
@@ -104,13 +91,13 @@ public class MetaGameTests {
 		Click("Quit");
 		StartMatch(); // the second is not
 
-		BootToMenu(profile);
+		GameBoot.BootToMenu(profile);
 		Assert.Contains("Log: Phantasm: Set num_games_started = 1", GameBoot.Log);
 	}
 
 	[Fact]
 	public void AProfileNamingWhatTheConfigLacksStillBootsAndPlays() {
-		BootToMenu(Profile("{" + TutorialDone + ",\"character\":\"ghostBear\",\"latestCharacterUsedToStartMatch\":\"ghostBear\","
+		GameBoot.BootToMenu(GameBoot.Profile("{" + TutorialDone + ",\"character\":\"ghostBear\",\"latestCharacterUsedToStartMatch\":\"ghostBear\","
 			+ "\"latestSelectedStage\":\"moonStage\",\"powerupAtGameStart\":\"laser\",\"characters\":{\"bear\":{\"items\":{\"sword\":\"laserSword\"}}}}"));
 		StartMatch();
 		Assert.Contains(GameBoot.Log, l => l.Contains("game_starts") && l.Contains("[bear_used, bear]"));
@@ -119,7 +106,7 @@ public class MetaGameTests {
 
 	[Fact]
 	public void AnUnreadableSaveStartsANewProfileInTheTutorial() {
-		GameBoot.Start(Profile("{\"cash\":1000,\"isCompletedTutorial\":tr"));
+		GameBoot.Start(GameBoot.Profile("{\"cash\":1000,\"isCompletedTutorial\":tr"));
 		Assert.True(GameBoot.RunUntil(() => Match.HasInstance, 10));
 		Assert.Contains(GameBoot.Log, l => l.StartsWith("Error") && l.Contains("unreadable save"));
 		Assert.Contains("Log: Phantasm: Set coin_balance = 0", GameBoot.Log);

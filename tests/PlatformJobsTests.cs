@@ -12,27 +12,7 @@ using UnityEngine;
 using Xunit;
 
 public class PlatformJobsTests {
-	const string TutorialDone = "\"isCompletedTutorial\":true,\"isFirstPlayDone\":true";
-
-	/// <summary>A profile folder whose save holds this JSON, as an earlier run left it.</summary>
-	static string Profile(string metagame) {
-		string folder = GameBoot.NewProfile();
-		var prefs = new Dictionary<string, string> { ["metagame"] = "s:" + metagame };
-		File.WriteAllText(Path.Combine(folder, "PlayerPrefs.json"), JsonSerializer.Serialize(prefs));
-		return folder;
-	}
-
-	/// <summary>A new app start: the connection monitor's server clock is not known yet.</summary>
-	static void ForgetServerTime() {
-		typeof(InternetConnectionMonitor).GetField("s_lastServerTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, DateTime.MinValue);
-		typeof(InternetConnectionMonitor).GetField("s_secondsAheadOfServer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, double.MinValue);
-	}
-
-	static void BootToMenu(string profile) {
-		ForgetServerTime();
-		GameBoot.Start(profile);
-		Assert.True(GameBoot.RunUntil(() => MainMenuUI.HasInstance, 10));
-	}
+	const string TutorialDone = GameBoot.TutorialDone;
 
 	/// <summary>Runs until the connection monitor has the server's clock (its first check is a second after boot).</summary>
 	static void UntilServerTime() => Assert.True(GameBoot.RunUntil(() => InternetConnectionMonitor.Instance.IsLastServerTimeAvailable, 3));
@@ -46,13 +26,13 @@ public class PlatformJobsTests {
 
 	/// <summary>A profile waiting for its next quest set (the last one was the first initial set), due at resetTime.</summary>
 	static string WaitingForQuests(DateTime resetTime) =>
-		Profile("{" + TutorialDone + ",\"quests\":{\"numQuest\":1,\"currentQuests\":[],\"dailyBonusGamesLeft\":3,\"currentQuestsResetTime\":\""
+		GameBoot.Profile("{" + TutorialDone + ",\"quests\":{\"numQuest\":1,\"currentQuests\":[],\"dailyBonusGamesLeft\":3,\"currentQuestsResetTime\":\""
 			+ resetTime.ToString(CultureInfo.InvariantCulture) + "\"}}");
 
 	[Fact]
 	public void ANewQuestSetComesOnlyOnceTheSavedResetTimeHasPassedAndIsKept() {
 		string early = WaitingForQuests(DateTime.Now.AddHours(1));
-		BootToMenu(early);
+		GameBoot.BootToMenu(early);
 		UntilServerTime();
 		Click("questsButton");
 		Assert.True(Quests.Instance.isWaitingForNextQuests);
@@ -60,21 +40,21 @@ public class PlatformJobsTests {
 		Assert.Equal(1, Quests.Instance.metagameData.numQuest);
 
 		string due = WaitingForQuests(DateTime.Now.AddMinutes(-1));
-		BootToMenu(due);
+		GameBoot.BootToMenu(due);
 		UntilServerTime();
 		Click("questsButton");
 		Assert.Contains("\"Quest set 2\"", Screen());
 		Assert.Equal(3, Quests.Instance.currentQuests.Count);
 		Assert.Equal(0, Quests.Instance.metagameData.dailyBonusGamesLeft);
-		BootToMenu(due);
+		GameBoot.BootToMenu(due);
 		Assert.Equal(2, Quests.Instance.metagameData.numQuest);
 		Assert.Equal(3, Quests.Instance.currentQuests.Count);
 	}
 
 	[Fact]
 	public void SigningOutFromTheOptionsIsRememberedAtBootAndSigningInAgainToo() {
-		string profile = Profile("{" + TutorialDone + "}");
-		BootToMenu(profile); // a first launch signs in on its own
+		string profile = GameBoot.Profile("{" + TutorialDone + "}");
+		GameBoot.BootToMenu(profile); // a first launch signs in on its own
 		Click("optionsButton");
 		Assert.Contains("[gpgsButton] \"Sign out\"", Screen());
 		Click("gpgsButton");
@@ -83,7 +63,7 @@ public class PlatformJobsTests {
 		Assert.Contains("(disabled leaderboardsButton)", screen);
 		Assert.Contains("(disabled achievementsButton)", screen);
 
-		BootToMenu(profile);
+		GameBoot.BootToMenu(profile);
 		Assert.False(Social.localUser.authenticated);
 		Click("optionsButton");
 		Click("gpgsButton");
@@ -92,13 +72,13 @@ public class PlatformJobsTests {
 		Click("leaderboardsButton");
 		Assert.Contains("Log: Social: ShowLeaderboardUI", GameBoot.Log);
 
-		BootToMenu(profile);
+		GameBoot.BootToMenu(profile);
 		Assert.True(Social.localUser.authenticated);
 	}
 
 	[Fact]
 	public void AnExceptionInAFrameIsReportedToRaygunAndListedOnScreenUntilClosed() {
-		BootToMenu(Profile("{" + TutorialDone + "}"));
+		GameBoot.BootToMenu(GameBoot.Profile("{" + TutorialDone + "}"));
 		int before = ExceptionHandler.numExceptions;
 		Click("Cheats - Manual Build");
 		Click("Force exception");
@@ -121,8 +101,7 @@ public class PlatformJobsTests {
 	[Fact]
 	public void TheMonitorIsOfflineWhileTheServerRefusesAndOnlineWithItsClockOnceItAnswers() {
 		string closed = ClosedPort();
-		ForgetServerTime();
-		GameBoot.Start(Profile("{" + TutorialDone + "}"));
+		GameBoot.Start(GameBoot.Profile("{" + TutorialDone + "}"));
 		string loopback = Environment.GetEnvironmentVariable("GAME_LOOPBACK");
 		try {
 			Environment.SetEnvironmentVariable("GAME_LOOPBACK", closed);
