@@ -8,12 +8,9 @@ namespace Soomla {
 }
 
 namespace Soomla.Store {
+	/// <summary>The store reads only the goods.</summary>
 	public interface IStoreAssets {
-		int GetVersion();
-		VirtualCurrency[] GetCurrencies();
 		VirtualGood[] GetGoods();
-		VirtualCurrencyPack[] GetCurrencyPacks();
-		VirtualCategory[] GetCategories();
 	}
 
 	public abstract class VirtualItem : Soomla.SoomlaEntity<VirtualItem> {

@@ -3,7 +3,6 @@ namespace UnityEngine {
 	public static class Screen {
 		public static int width => 720;
 		public static int height => 1280;
-		public static float dpi => 320;
 	}
 
 	public sealed class Camera : Behaviour {

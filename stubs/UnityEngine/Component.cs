@@ -57,8 +57,6 @@ namespace UnityEngine {
 			foreach (Coroutine c in Engine.coroutines) if (c.owner == this && c.routine == routine) c.done = true;
 		}
 
-		public void StopAllCoroutines() => Engine.StopCoroutines(this);
-
 		/// <summary>Calls the method of that name (any visibility) after time seconds of scaled time.</summary>
 		public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation(this, methodName, Time.now + time, 0));
 

@@ -264,7 +264,8 @@ namespace UnityEngine {
 			if (obj is GameObject g) g.transform.parentT?.children.Remove(g.transform);
 		}
 
-		static void Collect(GameObject go, List<Component> list) {
+		/// <summary>The components of go and of every object below it.</summary>
+		internal static void Collect(GameObject go, List<Component> list) {
 			list.AddRange(go.components);
 			foreach (Transform t in go.transform.children) Collect(t.gameObject, list);
 		}

@@ -7,13 +7,12 @@ namespace UnityEngine {
 	public static class Input {
 		static readonly Queue<bool> buttonChanges = new Queue<bool>();
 		static readonly HashSet<KeyCode> keysFed = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
-		static bool fedButton, held, down, up;
+		static bool fedButton, down, up;
 		static Vector3 fedPosition, position;
 		static string typed = "";
 
 		public static Vector3 mousePosition => position;
 		public static string inputString { get; private set; } = "";
-		public static bool GetMouseButton(int button) => button == 0 && held;
 		public static bool GetMouseButtonDown(int button) => button == 0 && down;
 		public static bool GetMouseButtonUp(int button) => button == 0 && up;
 		public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
@@ -32,9 +31,8 @@ namespace UnityEngine {
 			position = fedPosition;
 			down = up = false;
 			if (buttonChanges.Count > 0) {
-				held = buttonChanges.Dequeue();
-				down = held;
-				up = !held;
+				down = buttonChanges.Dequeue();
+				up = !down;
 			}
 			keysDown.Clear();
 			keysDown.UnionWith(keysFed);
@@ -47,7 +45,7 @@ namespace UnityEngine {
 			buttonChanges.Clear();
 			keysFed.Clear();
 			keysDown.Clear();
-			fedButton = held = down = up = false;
+			fedButton = down = up = false;
 			fedPosition = position = Vector3.zero;
 			inputString = typed = "";
 		}

@@ -31,16 +31,6 @@ namespace UnityEngine {
 		internal float WorldRadius {
 			get { Vector3 s = transform.lossyScale; return LocalRadius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); }
 		}
-
-		internal Rigidbody2D attachedRigidbody {
-			get {
-				for (Transform t = transform; t != null; t = t.parent) {
-					Rigidbody2D body = t.GetComponent<Rigidbody2D>();
-					if (body != null) return body;
-				}
-				return null;
-			}
-		}
 	}
 
 	public sealed class CircleCollider2D : Collider2D {
@@ -79,19 +69,18 @@ namespace UnityEngine {
 			moved.Clear();
 
 			colliders.RemoveAll(c => c == null);
-			List<Collider2D> live = colliders.FindAll(c => c.enabled && c.gameObject.activeInHierarchy);
+			// Each live collider's body and circle, worked out once per step.
+			var live = colliders.FindAll(c => c.enabled && c.gameObject.activeInHierarchy)
+				.ConvertAll(c => (c, body: c.GetComponentInParent<Rigidbody2D>(), center: c.WorldCenter, radius: c.WorldRadius));
 			var now = new HashSet<(Collider2D, Collider2D)>();
 			var entered = new List<(Collider2D, Collider2D)>();
 			for (int i = 0; i < live.Count; i++) {
-				Collider2D a = live[i];
-				Rigidbody2D bodyA = a.attachedRigidbody;
 				for (int j = i + 1; j < live.Count; j++) {
-					Collider2D b = live[j];
-					Rigidbody2D bodyB = b.attachedRigidbody;
-					if ((bodyA == null && bodyB == null) || bodyA == bodyB) continue;
-					if (Vector2.Distance(a.WorldCenter, b.WorldCenter) >= a.WorldRadius + b.WorldRadius) continue;
-					now.Add((a, b));
-					if (!touching.Contains((a, b))) entered.Add((a, b));
+					var (a, b) = (live[i], live[j]);
+					if ((a.body == null && b.body == null) || a.body == b.body) continue;
+					if (Vector2.Distance(a.center, b.center) >= a.radius + b.radius) continue;
+					now.Add((a.c, b.c));
+					if (!touching.Contains((a.c, b.c))) entered.Add((a.c, b.c));
 				}
 			}
 			touching = now;

@@ -120,13 +120,8 @@ namespace UnityEngine {
 				}
 			}
 			var all = new List<Component>();
-			Collect(root, all);
+			Engine.Collect(root, all);
 			foreach (Component c in all) Blanks(c, c.gameObject, 0);
-		}
-
-		static void Collect(GameObject go, List<Component> list) {
-			list.AddRange(go.components);
-			foreach (Transform t in go.transform.children) Collect(t.gameObject, list);
 		}
 
 		/// <summary>Sets a field (any visibility) or a settable property.</summary>

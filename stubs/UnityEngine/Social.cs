@@ -1,8 +1,7 @@
 // Stands in for the Unity engine: Social and its platform interfaces. The default platform is a local stand-in
-// for the sign-in service: Authenticate signs a local user in and calls back true, reports are recorded and
+// for the sign-in service: Authenticate signs a local user in and calls back true, scores are logged and
 // succeed, and the Show...UI calls only log.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine.SocialPlatforms {
 	public interface IUserProfile {
@@ -17,7 +16,6 @@ namespace UnityEngine.SocialPlatforms {
 	public interface ISocialPlatform {
 		ILocalUser localUser { get; }
 		void ReportScore(long score, string board, Action<bool> callback);
-		void ReportProgress(string achievementID, double progress, Action<bool> callback);
 		void ShowAchievementsUI();
 		void ShowLeaderboardUI();
 	}
@@ -37,9 +35,6 @@ namespace UnityEngine.SocialPlatforms {
 
 		readonly User user = new User();
 
-		/// <summary>Every score ("score BOARD VALUE") and achievement progress ("progress ID VALUE") reported.</summary>
-		public readonly List<string> Reports = new List<string>();
-
 		public ILocalUser localUser => user;
 
 		public void SignOut() {
@@ -49,15 +44,10 @@ namespace UnityEngine.SocialPlatforms {
 
 		internal void Reset() {
 			user.authenticated = false;
-			Reports.Clear();
 		}
 
-		public void ReportScore(long score, string board, Action<bool> callback) => Report("score " + board + " " + score, callback);
-		public void ReportProgress(string achievementID, double progress, Action<bool> callback) => Report("progress " + achievementID + " " + progress, callback);
-
-		void Report(string report, Action<bool> callback) {
-			Reports.Add(report);
-			Debug.Log("Social: " + report);
+		public void ReportScore(long score, string board, Action<bool> callback) {
+			Debug.Log("Social: score " + board + " " + score);
 			callback?.Invoke(true);
 		}
 
@@ -78,11 +68,10 @@ namespace UnityEngine {
 		public static ISocialPlatform Active { get; set; } = new Local();
 		public static ILocalUser localUser => Active.localUser;
 		public static void ReportScore(long score, string board, Action<bool> callback) => Active.ReportScore(score, board, callback);
-		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => Active.ReportProgress(achievementID, progress, callback);
 		public static void ShowAchievementsUI() => Active.ShowAchievementsUI();
 		public static void ShowLeaderboardUI() => Active.ShowLeaderboardUI();
 
-		/// <summary>For Engine.Reset: the local user signed out, no reports.</summary>
+		/// <summary>For Engine.Reset: the local user signed out.</summary>
 		internal static void ResetState() => (Active as Local)?.Reset();
 	}
 }
