@@ -5,9 +5,10 @@
 public class QuestConditionals
 {
     /// <summary>
-    /// Marks an unset threshold. Because of this, -1 can never be used as a real threshold.
+    /// Marks an unset threshold. Because of this, -1 can never be used as a real threshold. Not public, so the
+    /// saved quest configs (LitJson writes public fields, static ones too) don't hold it.
     /// </summary>
-    public static readonly int DEFAULT_INT = -1;
+    internal static readonly int DEFAULT_INT = -1;
 
     public string stageUnlocked;
     public string condition;

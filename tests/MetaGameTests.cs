@@ -111,4 +111,20 @@ public class MetaGameTests {
 		Assert.Contains(GameBoot.Log, l => l.StartsWith("Error") && l.Contains("unreadable save"));
 		Assert.Contains("Log: Phantasm: Set coin_balance = 0", GameBoot.Log);
 	}
+
+	[Fact]
+	public void ASavedQuestWithAnUnlockRuleKeepsTheProfileAcrossRestarts() {
+		// "Reach wave 5 in Spooky Thicket" as an earlier version saved it, with the rule's DEFAULT_INT key.
+		string profile = GameBoot.Profile("{" + TutorialDone + ",\"isUpgradesTutorialDone\":true,\"cash\":1000,\"quests\":{\"numQuest\":5,\"currentQuests\":[{\"config\":{\"index\":17,"
+			+ "\"questType\":\"reachWave\",\"parameters\":[\"5\"],\"rewards\":[{\"tokens\":[1]}],\"mustCompleteOnStage\":\"spookyStage\",\"conditionals\":{\"stageUnlocked\":\"spookyStage\",\"DEFAULT_INT\":-1}},"
+			+ "\"rewards\":{\"characterTokens\":1},\"currentAmount\":0,\"numInSet\":1}]}}");
+		GameBoot.BootToMenu(profile);
+		Click("Dojo");
+		Click("Upgrade"); // saved: 900 coins
+
+		GameBoot.BootToMenu(profile);
+		Assert.DoesNotContain(GameBoot.Log, l => l.Contains("unreadable save"));
+		Assert.Equal(900, MetaGame.Instance.cash);
+		Assert.Contains(global::Quests.Instance.GetCurrentQuests(), q => q.data.config.conditionals.stageUnlocked == "spookyStage");
+	}
 }
