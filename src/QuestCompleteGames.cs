@@ -58,6 +58,8 @@ public class QuestCompleteGames : QuestBase {
 	private void OnGameCompleted()
 	{
 		this.data.currentAmount++;
+		// Counted outside play, so saved at once, as a completion is.
+		Quests.Instance.SaveIfChanged();
 
 		if (this.data.currentAmount >= int.Parse(data.config.parameters[0]))
 		{

@@ -43,6 +43,8 @@ public class QuestUpgradeSkills : QuestBase {
 		}
 
 		this.data.currentAmount++;
+		// Counted outside play, so saved at once, as a completion is.
+		Quests.Instance.SaveIfChanged();
 
 		if (this.data.currentAmount >= int.Parse(data.config.parameters[0]))
 		{

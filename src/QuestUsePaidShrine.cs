@@ -38,6 +38,8 @@ public class QuestUsePaidShrine : QuestBase {
 	private void OnShrinePay(int donationCost)
 	{
 		this.data.currentAmount++;
+		// Counted outside play, so saved at once, as a completion is.
+		Quests.Instance.SaveIfChanged();
 		
 		if (this.data.currentAmount >= int.Parse(data.config.parameters[0]))
 		{

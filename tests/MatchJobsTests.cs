@@ -180,4 +180,18 @@ public class MatchJobsTests {
 		Assert.True(Settle(() => MainMenuUI.HasInstance && !ShrineUI.HasInstance));
 		Assert.DoesNotContain("You earned coins!", Screen());
 	}
+
+	[Fact]
+	public void AGamePlayedToItsEndStaysCountedForTheGamesQuestAfterARestart() {
+		string profile = GameBoot.Profile("{" + GameBoot.TutorialDone + ",\"quests\":{\"numQuest\":1,\"currentQuests\":[{\"config\":{\"questType\":\"completeGames\","
+			+ "\"parameters\":[\"2\"],\"rewards\":[{\"tokens\":[1]}]},\"rewards\":{\"characterTokens\":1},\"numInSet\":1}]}}");
+		GameBoot.BootToMenu(profile);
+		StartMatch();
+		LoseTheGame();
+
+		GameBoot.BootToMenu(profile);
+		Click("questsButton");
+		Assert.True(Settle(() => QuestMenuUI.HasInstance));
+		Assert.Contains("\"Play 2 games (1 / 2)\"", Screen());
+	}
 }
