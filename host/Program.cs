@@ -1,5 +1,6 @@
 // The start: does what the Unity player does. Builds scene 0 (the loading screen) and scene 1 (the game's managers),
-// points WWW at the loopback responder, loads scene 0 and hands standard input to the device.
+// points WWW at the loopback responder (unless GAME_LOOPBACK names another address), loads scene 0 and hands
+// standard input to the device.
 using System;
 using UnityEngine;
 
@@ -28,7 +29,8 @@ public static class Program
 
 	public static void Main(string[] args)
 	{
-		Environment.SetEnvironmentVariable("GAME_LOOPBACK", new LoopbackResponder().Start());
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_LOOPBACK")))
+			Environment.SetEnvironmentVariable("GAME_LOOPBACK", new LoopbackResponder().Start());
 		Engine.Reset(Application.persistentDataPath);
 		RegisterScenes();
 		Application.LoadLevel(0);

@@ -233,12 +233,10 @@ public class MainMenuUI : SingletonBehaviour<MainMenuUI>
         // up.
         if (Input.GetKeyDown(KeyCode.Escape) && !ScreenTransitions.Instance.isFading && !showingGameQuitPopup)
         {
-            showingGameQuitPopup = true;
-
-            // The popup only appears when this menu is the only screen in its container. The flag
-            // is still set otherwise, which blocks later back presses.
+            // The popup only appears when this menu is the only screen in its container.
             if (transform.parent.childCount == 1)
             {
+                showingGameQuitPopup = true;
                 UIManager.Instance.InstantiateQuestionPopup(Translator.TranslatorKeys.QuitConfirm, delegate(ConfirmationPopup.Choice choice) {
                     showingGameQuitPopup = false;
                     

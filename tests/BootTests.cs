@@ -12,26 +12,44 @@ public class BootTests {
 		"drag -6.5 4 -0.3 1.4 6.5 4", "wait 3", "drag -4 10 4 10", "wait 3", "drag 4 10 -4 10", "wait 3"
 	};
 
-	[Fact]
-	public void HostMainOnAFreshProfileShowsTheTutorialPopupAndLogsNoException() {
-		UnityEngine.Engine.Reset(GameBoot.NewProfile()); // Main boots on Application.persistentDataPath
+	/// <summary>Runs the host's Main on the profile folder with these device commands; returns what it printed.</summary>
+	static string RunHost(string profile, string commands) {
+		UnityEngine.Engine.Reset(profile); // Main boots on Application.persistentDataPath
 		TextReader stdin = Console.In;
 		TextWriter stdout = Console.Out;
 		var printed = new StringWriter();
 		try {
-			Console.SetIn(new StringReader("wait 5\nscreen\nquit\nscreen\n"));
+			Console.SetIn(new StringReader(commands));
 			Console.SetOut(printed);
 			Program.Main(new string[0]);
 		} finally {
 			Console.SetIn(stdin);
 			Console.SetOut(stdout);
 		}
-		string output = printed.ToString();
+		return printed.ToString();
+	}
+
+	[Fact]
+	public void HostMainOnAFreshProfileShowsTheTutorialPopupAndLogsNoException() {
+		string output = RunHost(GameBoot.NewProfile(), "wait 5\nscreen\nquit\nscreen\n");
 		string screen = output.Substring(output.IndexOf("--- screen at 5.00 s"));
 		Assert.Contains("Welcome, young bear!", screen);
 		Assert.Contains("[buttonContinue] \"Next\"", screen);
 		Assert.Equal(2, output.Split("--- screen").Length); // one screen: nothing runs after quit
 		Assert.DoesNotContain(output.Split('\n'), line => line.Contains("Exception"));
+	}
+
+	[Fact]
+	public void HostMainKeepsAGivenLoopbackSoAnAddressWhereNothingAnswersPlaysOffline() {
+		string loopback = Environment.GetEnvironmentVariable("GAME_LOOPBACK");
+		try {
+			Environment.SetEnvironmentVariable("GAME_LOOPBACK", PlatformJobsTests.ClosedPort());
+			string output = RunHost(GameBoot.Profile("{" + GameBoot.TutorialDone + "}"), "wait 5\nclick More games\nwait 1\nscreen\nquit\n");
+			Assert.Contains("[PopUpXPromo(Clone)]", output); // the cross-promotion popup, not the web page
+			Assert.DoesNotContain("Application.OpenURL", output);
+		} finally {
+			Environment.SetEnvironmentVariable("GAME_LOOPBACK", loopback);
+		}
 	}
 
 	[Fact]

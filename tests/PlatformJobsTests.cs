@@ -90,7 +90,7 @@ public class PlatformJobsTests {
 		Assert.DoesNotContain("EXCEPTIONS:", Screen());
 	}
 
-	static string ClosedPort() {
+	internal static string ClosedPort() {
 		var probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;

@@ -127,6 +127,12 @@ public class UITests
 	public void EscapeOnTheMainMenuAsksBeforeQuittingAndOnlyYesQuits()
 	{
 		BootMenu();
+		Click("questsButton");
+		Assert.True(Settle(() => QuestMenuUI.HasInstance));
+		Escape();
+		Escape(); // while the quests screen still leaves: nothing to ask yet
+		Assert.True(Settle(() => !QuestMenuUI.HasInstance));
+		Assert.DoesNotContain("Quit the game?", Screen());
 		Escape();
 		Assert.Contains("Quit the game?", Screen());
 		Click("No");
