@@ -183,8 +183,7 @@ public class MatchJobsTests {
 
 	[Fact]
 	public void AGamePlayedToItsEndStaysCountedForTheGamesQuestAfterARestart() {
-		string profile = GameBoot.Profile("{" + GameBoot.TutorialDone + ",\"quests\":{\"numQuest\":1,\"currentQuests\":[{\"config\":{\"questType\":\"completeGames\","
-			+ "\"parameters\":[\"2\"],\"rewards\":[{\"tokens\":[1]}]},\"rewards\":{\"characterTokens\":1},\"numInSet\":1}]}}");
+		string profile = GameBoot.Profile("{" + GameBoot.TutorialDone + MenuJobsTests.Quests(1, (6, "completeGames", 2, 0)) + "}");
 		GameBoot.BootToMenu(profile);
 		StartMatch();
 		LoseTheGame();

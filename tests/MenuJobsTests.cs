@@ -10,7 +10,7 @@ public class MenuJobsTests {
 	static string Profile(string metagame) => GameBoot.Profile("{" + GameBoot.TutorialDone + metagame + "}");
 
 	/// <summary>A saved quest set: number numQuest, one quest per (config index, type, target, amount done); none of them rolled again.</summary>
-	static string Quests(int numQuest, params (int index, string type, int target, int done)[] quests) {
+	internal static string Quests(int numQuest, params (int index, string type, int target, int done)[] quests) {
 		var list = new List<string>();
 		foreach (var q in quests)
 			list.Add("{\"config\":{\"index\":" + q.index + ",\"questType\":\"" + q.type + "\",\"parameters\":[\"" + q.target + "\"],\"rewards\":[{\"coins\":[100]}],\"spawnChance\":100},"
