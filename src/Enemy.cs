@@ -218,7 +218,8 @@ public class Enemy : MonoBehaviour {
     }
 
     /// <summary>
-    /// Called only after the immobility time, so the enemy stays still while it appears.
+    /// Called after the immobility time, so the enemy stays still while it appears, or by an
+    /// earlier hit.
     /// </summary>
     void SummoiningDone () {
         if (hordeSet != null) {
@@ -471,6 +472,12 @@ public class Enemy : MonoBehaviour {
 
         if (IsHurt()) return false;
         if (hitPower <= 0) return false;
+
+        // A hit before the summoning ends (by a power-up, or after the invincibility but before
+        // the immobility ends) still ends it, so the horde set's counter comes down.
+        if (state == eEnemyState.summoining || state == eEnemyState.summoiningWait) {
+            SummoiningDone();
+        }
 
         this.health -= hitPower;
         this.hurtTimer = Time.time + data.recoverTimeAfterHit;

@@ -61,8 +61,6 @@ public class EnemyFactory {
     }
 
     public void HurtAll(int _power) {
-        // elements hands out itself as its enumerator, so nested or concurrent loops share one
-        // position; the position resets only when a loop runs to its end.
         foreach (Enemy e in elements) {
             e.Hurt(eHurtType.powerup, _power, false);
         }
@@ -78,8 +76,8 @@ public class EnemyFactory {
 }
 
 /// <summary>
-/// A list that is its own enumerator: after a loop ends, MoveNext resets the position so the next
-/// foreach starts again at the beginning.
+/// A list whose foreach loops each get an enumerator of their own over a copy, so a loop left
+/// early or run inside another still sees every element.
 /// </summary>
 public class MonoBehaviourList<T>:IEnumerator where T : MonoBehaviour {
     List<T> all = new List<T>();
@@ -110,7 +108,7 @@ public class MonoBehaviourList<T>:IEnumerator where T : MonoBehaviour {
     }
 
     public IEnumerator GetEnumerator() {
-        return this;
+        return all.ToArray().GetEnumerator();
     }
 
     public bool MoveNext() {

@@ -77,7 +77,7 @@ public class Loot : MonoBehaviour {
 	}
 
 	void OnDestroy() {
-		if(SingletonBehaviour<AudioManager>.HasInstance) {
+		if(alreadyCollected && SingletonBehaviour<AudioManager>.HasInstance) {
 			SingletonBehaviour<AudioManager>.Instance.PlaySound(SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxLootCollect));
 		}
 		// The factory list is updated on every destruction path, including timeouts and scene

@@ -104,7 +104,6 @@ public class PathRecorder : MonoBehaviour {
 
 		if (tooCloseAlert) {
 			bool overEnemy = false;
-			// The enemy list is its own enumerator, so the loop must run to its end.
 			foreach (Enemy enemy in Match.Instance.enemyFactory.elements) {
 				overEnemy |= Vector2.Distance(enemy.transform.position, pos) < ConfigData.Instance.data.tooCloseAlertEnemyDistance;
 			}

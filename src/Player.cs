@@ -271,9 +271,9 @@ public class Player : MonoBehaviour
 		int currentNodeIndex = 1;
 
 		// Needs at least two nodes. The +90 turns the atan2 heading into the sword's angle frame.
-		// The starting angle is offset by 120 so the first segment sweeps in.
+		// The sword starts on the heading, 120 short of its lead, so the first segment sweeps in.
 		float targetAngle = Mathf.Atan2(nodePath[1].pos.y - nodePath[0].pos.y, nodePath[1].pos.x - nodePath[0].pos.x) * Mathf.Rad2Deg + 90;
-		float previousAngle = targetAngle + 120;
+		float previousAngle = targetAngle;
 
 		while(currentNodeIndex < nodePath.Count) {
 			Node previousNode = currentNode;
@@ -388,9 +388,9 @@ public class Player : MonoBehaviour
 				Match.Instance.bulletFactory.Create(type, gameObject.transform.position);
 			}
 
-			// When there are bullets but no animation, the attack ends here and the time scale set
-			// above is not put back to 1.
+			// When there are bullets but no animation, the attack ends here.
 			if(data.finalAttackAnimation == null) {
+				Time.timeScale = 1;
 				if(!data.finalAttackIncludesSheatSwords) {
 					SheatSwords();
 				}
@@ -462,7 +462,7 @@ public class Player : MonoBehaviour
 	/// </summary>
 	void LateUpdate(){
 		if(mustLateUpdate == true){
-			swordsController.UpdateAngle(swordsController.latestAngle, swordsController.latestAngle + 120);
+			swordsController.UpdateAngle(swordsController.latestAngle, swordsController.latestAngle + (inFinalAttack ? 180 : 120));
 		}
 	}
 

@@ -55,6 +55,9 @@ public class PlayerController {
 
 	public void UpdatePlayerData() {
 		player.OnLiveLost += OnLiveLost;
+		if (this.playerCursor != null) {
+			MonoBehaviour.Destroy(this.playerCursor.gameObject);
+		}
 		
 		// The cursor is built per call, so the sword and brush scales follow the current player
 		// data and character store.
@@ -90,6 +93,12 @@ public class PlayerController {
 	}
 
 	public void StopAndResetCurrentPath () {
+		if (isRecording) {
+			// Stopping puts back the time scale, the sounds and the stop event; the dropped path's
+			// recorder is then the one written next.
+			StopRecording();
+			currentPathRecorderIndex = (currentPathRecorderIndex + pathRecorder.Count - 1) % pathRecorder.Count;
+		}
 		pathRecorder[currentPathRecorderIndex].ResetPath();
 		isRecording = false;
 	}
@@ -103,11 +112,11 @@ public class PlayerController {
 
 				CheckTapToRunInterruptsCachedPaths();
 				StopRecording();
+				forceDash = false;
 
 				// Under forceDash with the finger still down, recording restarts at once into the
 				// next recorder, so the rest of the stroke is drawn as a second path.
 				if (!Input.GetMouseButtonUp(0)) {
-					forceDash = false;
 					StartRecording();
 				}
 			} else {

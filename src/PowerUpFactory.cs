@@ -95,16 +95,18 @@ public class PowerUpFactory {
 				invincibilityAudioSource,
 				SingletonBehaviour<GameResources>.Instance.GetAudioClip(invincibilitySFX), 1, 1, 0, invincibilityLoop);
 	
-			// These handlers are never unsubscribed, so they build up with each invincibility
-			// pickup; the null check makes the later calls do nothing.
+			// The removal handler stays on the player's controller, where the null check makes the
+			// later calls do nothing; the pause handler leaves the static event with the source.
+			System.Action<bool> onPauseToggle = null;
 			SingletonBehaviour<Match>.Instance.player.powerUpsController.OnPowerUpRemoved += delegate(PowerUpType type) {
 				if (invincibilityAudioSource != null) {
 					SingletonBehaviour<AudioManager>.Instance.RemoveManagedAudioSource(invincibilityAudioSource);
 					invincibilityAudioSource = null;
+					Match.OnPauseToggle -= onPauseToggle;
 				}
 			};
 			
-			Match.OnPauseToggle += delegate(bool paused) {
+			Match.OnPauseToggle += onPauseToggle = delegate(bool paused) {
 				if(invincibilityAudioSource != null) {
 					if(paused) {
 						invincibilityAudioSource.Pause();

@@ -52,11 +52,15 @@ public class QuestCompleteGames : QuestBase {
 	}
 
 	/// <summary>
-	/// There is no tutorial or stage check here, so every change of the games-completed count adds
-	/// one.
+	/// Games finished in the tutorial or on the wrong stage are ignored.
 	/// </summary>
 	private void OnGameCompleted()
 	{
+		if (this.IsTutorialOrWrongStage())
+		{
+			return;
+		}
+
 		this.data.currentAmount++;
 		// Counted outside play, so saved at once, as a completion is.
 		Quests.Instance.SaveIfChanged();

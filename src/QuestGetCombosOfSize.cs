@@ -75,7 +75,7 @@ public class QuestGetCombosOfSize : QuestBase {
 			throw new Exception("QuestGetCombosOfSize amount can't be <=0 : " + amount);
 		}
 
-		int comboSize = int.Parse(data.config.parameters[0]);
+		int comboSize = int.Parse(data.config.parameters[1]);
 		
 		if (comboSize <= 0)
 		{

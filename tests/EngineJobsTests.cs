@@ -50,7 +50,7 @@ public class EngineJobsTests {
 	}
 
 	[Fact]
-	public void MonoBehaviourListStartsOverAfterEachLoopAndClearDestroysAtFrameEnd() {
+	public void MonoBehaviourListLoopsOverEveryElementEachTimeAndClearDestroysAtFrameEnd() {
 		Engine.Reset(Fresh());
 		var list = new MonoBehaviourList<Piece>();
 		Piece a = new GameObject("a").AddComponent<Piece>(), b = new GameObject("b").AddComponent<Piece>();
@@ -61,6 +61,10 @@ public class EngineJobsTests {
 			foreach (Piece p in list) seen.Add(p);
 			Assert.Equal(new[] { a, b }, seen);
 		}
+		foreach (Piece p in list) break;
+		var all = new List<Piece>();
+		foreach (Piece p in list) all.Add(p);
+		Assert.Equal(new[] { a, b }, all);
 		list.Clear();
 		Assert.Equal(0, list.Count);
 		Assert.True(a != null && b != null);

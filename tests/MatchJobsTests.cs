@@ -52,7 +52,11 @@ public class MatchJobsTests {
 		BootMenu();
 		StartMatch();
 		match.player.invincible = true;
+		Input.SetMouseButton(true); // a finger drawing: time slows while it draws
+		GameBoot.Device("wait 0.1");
+		Assert.True(Time.timeScale < 1);
 		Click("pauseButton");
+		Input.SetMouseButton(false);
 		Assert.True(GamePauseUI.HasInstance);
 		Assert.Equal(0f, Time.timeScale);
 		float played = match.gameTimeSinceMatchStart;
@@ -64,6 +68,7 @@ public class MatchJobsTests {
 
 		Click("resumeButton");
 		Assert.False(GamePauseUI.HasInstance);
+		Assert.Equal(1f, Time.timeScale);
 		GameBoot.Device("wait 1");
 		Assert.True(match.gameTimeSinceMatchStart > played + 0.9f);
 	}
@@ -183,7 +188,9 @@ public class MatchJobsTests {
 
 	[Fact]
 	public void AGamePlayedToItsEndStaysCountedForTheGamesQuestAfterARestart() {
-		string profile = GameBoot.Profile("{" + GameBoot.TutorialDone + MenuJobsTests.Quests(1, (6, "completeGames", 2, 0)) + "}");
+		string quests = MenuJobsTests.Quests(1, (6, "completeGames", 2, 0), (18, "completeGames", 4, 0))
+			.Replace("\"index\":18,", "\"index\":18,\"mustCompleteOnStage\":\"swampStage\","); // not the stage played
+		string profile = GameBoot.Profile("{" + GameBoot.TutorialDone + quests + "}");
 		GameBoot.BootToMenu(profile);
 		StartMatch();
 		LoseTheGame();
@@ -192,5 +199,6 @@ public class MatchJobsTests {
 		Click("questsButton");
 		Assert.True(Settle(() => QuestMenuUI.HasInstance));
 		Assert.Contains("\"Play 2 games (1 / 2)\"", Screen());
+		Assert.Contains("(0 / 4)", Screen());
 	}
 }

@@ -32,7 +32,7 @@ public class MatchTests {
 
 	static List<Enemy> Enemies() {
 		var list = new List<Enemy>();
-		foreach (Enemy e in match.enemyFactory.elements) list.Add(e); // to the end: the list is its own enumerator
+		foreach (Enemy e in match.enemyFactory.elements) list.Add(e);
 		return list;
 	}
 
@@ -88,6 +88,32 @@ public class MatchTests {
 		GameBoot.Device("wait 1");
 		Assert.Equal(points, match.matchStats.score);
 		Assert.Contains("\"Score " + points + "\"", GameBoot.Device("screen"));
+	}
+
+	[Fact]
+	public void AFormationMemberHitAsItAppearsStillLetsTheFormationMove() {
+		StartStageMatch();
+		player.invincible = true;
+		hordes.StartHorde("invaders");
+		Assert.True(GameBoot.RunUntil(() => Enemies().Any(e => e.hordeSet != null && !e.IsSummoining()), 5));
+		List<Enemy> formation = Enemies().Where(e => e.hordeSet != null).ToList();
+		Assert.True(formation[0].Hurt(eHurtType.slash, 1, true)); // hittable, not yet free to move
+		Vector2 start = formation[1].transform.position;
+		GameBoot.Device("wait 3");
+		Assert.NotEqual(start, (Vector2)formation[1].transform.position);
+	}
+
+	[Fact]
+	public void AFinalAttackOfBulletsWithoutAnAnimationPutsTheTimeScaleBack() {
+		StartStageMatch();
+		player.invincible = true;
+		player.data.finalAttackBullets = new[] { new[] { "spiritBlade" } };
+		player.data.finalAttackSlowMotionSpeed = new[] { 0.5f };
+		MetaGame.Instance.SetCharacterSkill(MetaGame.Instance.character, SkillTypes.finalSwordSize, 1);
+		Vector2 from = player.transform.position;
+		Drag(Enumerable.Range(0, 32).Select(i => from + new Vector2(i % 2 == 0 ? -0.4f : 0.4f, i * 0.1f)).ToArray());
+		Assert.True(GameBoot.RunUntil(() => Object.FindObjectsOfType(typeof(Bullet)).Length > 0, 20)); // the final attack's blade
+		Assert.Equal(1f, Time.timeScale);
 	}
 
 	[Fact]
