@@ -28,9 +28,9 @@ public class CarouselScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
 		}
 	}
 	public void CenterCarouselOnItem(int num, bool instantMove = false) {
-		// Maps an item to a normalized scroll position, e.g. item 2 of 5 gives 0.5; with one item
-		// this divides by zero.
-		desiredPos = (float)num / (numItems-1);
+		// Maps an item to a normalized scroll position, e.g. item 2 of 5 gives 0.5; a single item
+		// stays at 0.
+		desiredPos = numItems > 1 ? (float)num / (numItems-1) : 0;
 
 		if (instantMove) scrollRect.horizontalNormalizedPosition = desiredPos;
 	}

@@ -96,7 +96,7 @@ public class ComputePackRewards
 		unusedCharacters = MetaGame.Instance.GetLockedCharacters();
 		// Sorts ascending by tokens left. Index 0 is the character closest to unlock, and the last
 		// index is the furthest.
-		unusedCharacters.Sort((string a, string b) => {  return CharacterTokensLeft(a) > CharacterTokensLeft(b) ? 1 : -1; });
+		unusedCharacters.Sort((string a, string b) => {  return CharacterTokensLeft(a).CompareTo(CharacterTokensLeft(b)); });
 		
 		numCharacterTokensGiven = 0;
 		numItemTokensGiven = 0;
@@ -419,6 +419,7 @@ public class ComputePackRewards
 					// the replaced item's.
 					tokens += MetaGame.Instance.TokensLeftForItem(itemName) - MetaGame.Instance.TokensLeftForItem(minReward.itemToken);
 					minReward.itemToken = itemName;
+					unusedItems.Remove(itemName);
 				}
 			}
 		}

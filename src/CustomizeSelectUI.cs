@@ -51,8 +51,6 @@ public class CustomizeSelectUI : MonoBehaviour
 		}
 
 		SingletonBehaviour<UIManager>.Instance.InstantiateAsChildOf("Prefabs/UI/ItemSelectPaddingUI", itemsContainer.transform);
-		// Handlers are added again on every AddItems call, so after several refreshes each
-		// carousel event runs them several times.
 		carouselScroll.OnHighlightChanged += OnHighlightChanged;
 		carouselScroll.OnSelectionChanged += OnSelectionChanged;
 
@@ -71,6 +69,8 @@ public class CustomizeSelectUI : MonoBehaviour
 
 		allCustomizeItemsUI.Clear();
 		carouselScroll.Reset();
+		carouselScroll.OnHighlightChanged -= OnHighlightChanged;
+		carouselScroll.OnSelectionChanged -= OnSelectionChanged;
 	}
 
 	/// <summary>

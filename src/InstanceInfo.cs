@@ -28,9 +28,9 @@ public class InstanceInfo
             userIDOverwrittenCallbacks += value;
 
             bool hasPreviousUserID = !string.IsNullOrEmpty(previousUserID);
-            if (hasPreviousUserID && userIDOverwrittenCallbacks != null)
+            if (hasPreviousUserID && value != null)
             {
-                userIDOverwrittenCallbacks(previousUserID, UserID);
+                value(previousUserID, UserID);
             }
         }
         remove

@@ -97,6 +97,7 @@ public class OptionsUI : SingletonBehaviour<OptionsUI>
 				achievementsButtonText.text = Translator.Instance.Translate(Translator.TranslatorKeys.Achievements);
 			
 				languageButton.onClick.AddListener (delegate {
+						InputManager.Instance.RemoveCancelAction (HomeButtonClicked);
 						LanguagesUI.InstantiateScreen();
 				});			
 				languageButtonText.text = Translator.Instance.Translate(Translator.TranslatorKeys.Language);
@@ -251,6 +252,8 @@ public class OptionsUI : SingletonBehaviour<OptionsUI>
 	
 		void TutorialButtonClicked ()
 		{
+				InputManager.Instance.RemoveCancelAction (HomeButtonClicked);
+
 				ScreenTransitions.Instance.FadeIn(ScreenTransitions.ScreenTransitionType.fade, delegate
 			                                          { 
 						                              	// or these guys will be getting triggered

@@ -308,13 +308,14 @@ public class PhantasmMediator : MonoBehaviour
 		StoreEvents.OnMarketPurchaseStarted -= OnPurchaseStarted;
 		StoreEvents.OnSoomlaStoreInitialized -= OnStoreInit;
 
+		SocialController.AuthenticationChanged -= OnSocialAuthChanged;
+		SocialController.AuthenticationStarted -= OnSocialAuthStarted;
+		SocialController.AuthenticationCompleted -= OnSocialAuthCompleted;
+
 		if( GameManager.HasInstance )
 		{
 			GameManager.Instance.raygunMediator.ErrorSent -= OnErrorSent;
-
-			SocialController.AuthenticationChanged -= OnSocialAuthChanged;
-			SocialController.AuthenticationStarted -= OnSocialAuthStarted;
-			SocialController.AuthenticationCompleted -= OnSocialAuthCompleted;
+			GameManager.Instance.info.UserIDOverwritten -= OnNewUserID;
 
 			GameManager.Instance.cloudSaver.UploadAttempting -= OnCloudSaveAttempt;
 			GameManager.Instance.cloudSaver.UploadCompleted -= OnCloudSaveSuccess;
@@ -886,7 +887,7 @@ public class PhantasmMediator : MonoBehaviour
 	{
 		// Only the whole-hour part is kept. For example, a +5:30 zone reports 5, and a -3:30 zone
 		// reports -3.
-		return ( DateTime.Now - DateTime.UtcNow ).Hours;
+		return TimeZoneInfo.Local.GetUtcOffset( DateTime.UtcNow ).Hours;
 	}
 	
 	private IEnumerator FindUTCOffset()

@@ -225,6 +225,8 @@ public class Translator {
 			var dict1 = dictionaryKeys[lang];
 			var dict2 = dictionaryKeys[lang2];
 			foreach (TranslatorDictionaryKeys key in Enum.GetValues(typeof(TranslatorDictionaryKeys))) {
+				// A section missing from either language was already reported by CheckAllDictionaryKeys.
+				if (!dict1.ContainsKey(key.ToString()) || !dict2.ContainsKey(key.ToString())) continue;
 				foreach (var kvp1 in dict1[key.ToString()]) {
 					if (!dict2[key.ToString()].ContainsKey(kvp1.Key)) {
 						Debug.LogError("translation for '"+ key + ":" + kvp1.Key + "' exists in " + lang + " but not in " + lang2);

@@ -137,6 +137,7 @@ public class ContentTests {
 			("horde_types.bytes", "archers:\n  gates:\n    left:", "archers:\n  gates:\n    nowhere:", "horde type 'archers'"),
 			("customization.bytes", "iconPrefab: menuSwordKatana", "iconPrefab: nothing", "katana: invalid iconPrefab: nothing"),
 			("quests.bytes", "[\"5\", \"archer\"]", "[\"5\", \"nobody\"]", "Initial quest # 2: killEnemiesOfType"),
+			("Languages/spanish.bytes", "\n  StageQuote:", "\n  StageQuotes:", "Dictionary spanish: missing dictionary key 'StageQuote'"),
 		};
 		foreach (var (file, text, bad, _) in broken) {
 			string path = Path.Combine(resources, "Configs", file);
@@ -146,12 +147,15 @@ public class ContentTests {
 		}
 		try {
 			Engine.ResourcesPath = resources;
-			GameBoot.Start();
+			string profile = GameBoot.NewProfile();
+			File.WriteAllText(Path.Combine(profile, "PlayerPrefs.json"), "{\"language\":\"s:spanish\"}");
+			GameBoot.Start(profile);
 			Assert.True(GameBoot.RunUntil(() => Match.HasInstance));
 		} finally {
 			Engine.ResourcesPath = kept;
 		}
 		foreach (var (file, _, _, report) in broken)
 			Assert.True(GameBoot.Log.Any(l => l.StartsWith("Error:") && l.Contains(report)), "not reported: " + report);
+		Assert.Equal(Translator.Language.spanish, Translator.Instance.language); // the saved language, though spanish.bytes lacks a section
 	}
 }

@@ -49,8 +49,13 @@ public class MenuJobsTests {
 		string profile = Profile(",\"itemTokens\":{\"fishSword\":6}");
 		GameBoot.BootToMenu(profile);
 		Click("customizeButton");
+		Click("Trails");
+		Click("Swords");
+		int changes = 0;
+		UnityEngine.Object.FindObjectOfType<CustomizeSelectUI>().OnItemChanged += item => changes++;
 		Click("fullAreaButton"); // the last sword Kodiak may use: the fish sword, unlocked
 		Click("0/8 tokens"); // the katana, locked
+		Assert.Equal(2, changes); // once per pick, however often the category changed
 		Assert.Equal("fishSword", MetaGame.Instance.GetCharacterItem("bear", CustomizeItemCategory.sword));
 
 		GameBoot.BootToMenu(profile);

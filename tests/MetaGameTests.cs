@@ -56,6 +56,17 @@ public class MetaGameTests {
 	}
 
 	[Fact]
+	public void ATokenPacksItemEnvelopesNeverHoldTheSameItemTwice() {
+		// Five items a token short of unlocking and two short of 2 and 3: six envelopes seldom absorb the item tokens.
+		GameBoot.BootToMenu(GameBoot.Profile("{" + TutorialDone + ",\"itemTokens\":{\"bambooSword\":4,\"katana\":7,\"fishSword\":5,"
+			+ "\"crystalSword\":11,\"fireTrail\":4,\"leafTrail\":6,\"rainbowTrail\":9}}"));
+		for (int i = 0; i < 50; i++) {
+			List<string> items = new ComputePackRewards().ComputeSmallTokenPackRewards().FindAll(r => r.itemToken != null).ConvertAll(r => r.itemToken);
+			Assert.Equal(items.Count, new HashSet<string>(items).Count);
+		}
+	}
+
+	[Fact]
 	public void TheLastTokenFromTheShrineUnlocksTheCharacterAndAnnouncesIt() {
 		BootToShrine(FreeShrineProfile(MinutesBetweenAdsShrine + 1, ninjaTokens: 9));
 		Click("Free gift"); // the first ad payout: one character token, the only one the config allows is Little Ninja's

@@ -1,5 +1,7 @@
 // The service classes through their callers: rewarded videos for continues, keep states across a reboot,
-// the newsletter, the notifications option and the cloud save offer.
+// the newsletter, the notifications option, the cloud save offer and the user id and UTC offset given to analytics.
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -152,6 +154,32 @@ public class ServicesTests {
 		GameBoot.Device("click Cheats - Manual Build");
 		GameBoot.Device("click Test notification in 60s");
 		Assert.Single(LocalNotifications.Scheduled);
+	}
+
+	[Fact]
+	public void AListenerJoiningAfterTheUserIdWasOverwrittenHearsOfItAndNoOtherHearsItAgain() {
+		GameBoot.BootToMenu(GameBoot.Profile("{" + GameBoot.TutorialDone + "}"));
+		InstanceInfo info = GameManager.Instance.info;
+		info.OverwriteUserID("cloud-user"); // as a cloud save of another install is loaded
+		var heard = new List<string>();
+		info.UserIDOverwritten += (previous, user) => heard.Add(user);
+		Assert.Equal(new[] { "cloud-user" }, heard);
+		Assert.Single(GameBoot.Log, line => line.Contains("CLOUD phantasm found new user id"));
+	}
+
+	[Fact]
+	public void AnalyticsGetsTheDevicesWholeHoursAheadOfUtcAtStart() {
+		string zone = Environment.GetEnvironmentVariable("TZ");
+		try {
+			Environment.SetEnvironmentVariable("TZ", "Etc/GMT-3"); // UTC+3
+			TimeZoneInfo.ClearCachedData();
+			GameBoot.Start();
+			Assert.True(GameBoot.RunUntil(() => GameBoot.Log.Exists(line => line.Contains("Track proc_starts")), 10));
+			Assert.Contains(GameBoot.Log, line => line.Contains("Track proc_starts [utc_offset, 3]"));
+		} finally {
+			Environment.SetEnvironmentVariable("TZ", zone);
+			TimeZoneInfo.ClearCachedData();
+		}
 	}
 
 	[Fact]

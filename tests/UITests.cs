@@ -124,6 +124,26 @@ public class UITests
 	}
 
 	[Fact]
+	public void LeavingTheOptionsForTheLanguagesOrTheTutorialLeavesNoBackActionBehind()
+	{
+		BootMenu();
+		Click("optionsButton");
+		Assert.True(Settle(() => OptionsUI.HasInstance));
+		Click("languageButton");
+		Escape();
+		Click("optionsButton");
+		Assert.True(Settle(() => OptionsUI.HasInstance));
+		Click("tutorialButton");
+		Assert.True(Settle(() => Match.HasInstance && Match.Instance.isPlaying));
+		Escape();
+		Click("quitButton");
+		Assert.True(Settle(() => MainMenuUI.HasInstance));
+		Escape();
+		Assert.Contains("Quit the game?", Screen());
+		Assert.DoesNotContain(GameBoot.Log, line => line.Contains("Owner object on a Cancel action is null"));
+	}
+
+	[Fact]
 	public void EscapeOnTheMainMenuAsksBeforeQuittingAndOnlyYesQuits()
 	{
 		BootMenu();
@@ -142,6 +162,19 @@ public class UITests
 		Escape();
 		Click("Yes");
 		Assert.True(Engine.QuitRequested);
+	}
+
+	[Fact]
+	public void ACarouselOfASingleItemCentresOnIt()
+	{
+		Engine.Reset(GameBoot.NewProfile());
+		var select = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/CustomizeSelectUI")).GetComponent<CustomizeSelectUI>();
+		foreach (string name in new[] { "padding", "item", "padding" })
+			new GameObject(name).transform.SetParent(select.itemsContainer.transform);
+		Engine.Frame();
+		select.carouselScroll.CenterCarouselOnItem(0, true);
+		Engine.Frame();
+		Assert.Equal(0f, select.carouselScroll.GetComponent<UnityEngine.UI.ScrollRect>().horizontalNormalizedPosition);
 	}
 
 	[Fact]
