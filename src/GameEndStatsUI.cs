@@ -186,9 +186,9 @@ public class GameEndStatsUI : SingletonBehaviour<GameEndStatsUI> {
 		// so the user doesn't need to wait too much time in the points count phase.
 		float deltaTime = 2f;
 		if (score < baselineScore) {
-			deltaTime -= 1 - (score / baselineScore); //if the score is min (less than baseline score) the phase will be more fast
+			deltaTime -= 1 - ((float)score / baselineScore); //if the score is min (less than baseline score) the phase will be more fast
 		} else {
-			deltaTime += Mathf.Sqrt (score / baselineScore) - 1; //if the score is greater (more than baseline score) the phase will be more slow
+			deltaTime += Mathf.Sqrt ((float)score / baselineScore) - 1; //if the score is greater (more than baseline score) the phase will be more slow
 		}
 		skipToPhase2 = false;
 		//logic update
@@ -493,6 +493,7 @@ public class GameEndStatsUI : SingletonBehaviour<GameEndStatsUI> {
 			EnjoyingGameUI.InstantiateScreen();
 			Destroy(gameObject);
 		} else if (MetaGame.Instance.IsShowShrineTutorial || MetaGame.Instance.IsShowUpgradesTutorial) {
+			DisableButtons();
 			HomeButtonProcess();
 		} else {
 			DisableButtons();

@@ -227,6 +227,7 @@ public class InternetConnectionMonitor : SingletonBehaviour<InternetConnectionMo
 					Debug.LogError("InternetConnectionMonitor catch 2: " + e.Message);
 				}
 			}
+			netRequest.Dispose();
 		}
 	}
 }

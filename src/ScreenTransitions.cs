@@ -67,8 +67,14 @@ public class ScreenTransitions : SingletonBehaviour<ScreenTransitions>
 	private IEnumerator FadeCoroutine(ScreenTransitionType type, bool fadeIn, string location, System.Action callback, float seconds)
 	{
 		System.Action<float> effectUpdateCallback = null;
-		// The material is swapped before the busy check, so a rejected request still changes the
-		// material of a running fade.
+		// A rejected call yields break without invoking its callback, so callers waiting on it
+		// never continue.
+		if (isFading)
+		{
+			Debug.LogError("Fading already in progress. Location: '" + location + "', previous: '" + currentLocation + "'");
+			yield break;
+		}
+
 		switch (type)
 		{
 			case ScreenTransitionType.fade:
@@ -79,14 +85,6 @@ public class ScreenTransitions : SingletonBehaviour<ScreenTransitions>
 				effectUpdateCallback = DisolveCallback;
 				fullScreenFade.material = cutoutMaterial;
 				break;
-		}
-
-		// A rejected call yields break without invoking its callback, so callers waiting on it
-		// never continue.
-		if (isFading)
-		{
-			Debug.LogError("Fading already in progress. Location: '" + location + "', previous: '" + currentLocation + "'");
-			yield break;
 		}
 
 		currentLocation = location;

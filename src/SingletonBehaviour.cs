@@ -40,12 +40,15 @@ public class SingletonBehaviour<T> : MonoBehaviour where T : SingletonBehaviour<
 
 	protected virtual void OnDestroy()
 	{
-		// On destroy the slot is always cleared, even if it held a different instance.
+		// The slot is cleared only when it holds this instance, so a live one that took over stays.
 		if (SingletonBehaviour<T>.s_instance != this)
 		{
 			SingletonBehaviour<T>.LogErrorAndQuit("expected " + base.gameObject + " to be only T on destroy, but also found" + SingletonBehaviour<T>.s_instance);
 		}
-		SingletonBehaviour<T>.s_instance = (T)((object)null);
+		else
+		{
+			SingletonBehaviour<T>.s_instance = (T)((object)null);
+		}
 	}
 
 	private static void LogErrorAndQuit(string msg)

@@ -53,7 +53,7 @@ public class StoreItemUI : MonoBehaviour {
 		buyButton.onClick.AddListener( BuyItem);
 
 		// Adds up to three degrees of random tilt around the Z axis.
-		transform.localRotation = Quaternion.Euler(transform.localRotation.x, transform.localRotation.y, transform.localRotation.z + UnityEngine.Random.Range(-3f, 3f));
+		transform.localRotation = transform.localRotation * Quaternion.Euler(0, 0, UnityEngine.Random.Range(-3f, 3f));
 
 		frontFlipButton.onClick.AddListener( FrontFlipButtonClicked);
 		backFlipButton.onClick.AddListener( BackFlipButtonClicked);

@@ -46,7 +46,7 @@ public class EngineJobsTests {
 		UnityEngine.Object.Destroy(first.gameObject);
 		Engine.Frame();
 		Assert.Contains(errors, e => e.Contains("to be only T on destroy"));
-		Assert.False(Probe.HasInstance);
+		Assert.Same(second, Probe.Instance);
 	}
 
 	[Fact]
