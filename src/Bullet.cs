@@ -18,7 +18,7 @@ public class Bullet : MonoBehaviour
         currentMovement = gameObject.AddComponent<Movement>();
         currentMovement.stepInitCallBack = MovementStepInitCallback;
         // The Match singleton must exist before any bullet is made, since Awake reads its player.
-        currentMovement.player = SingletonBehaviour<Match>.Instance.player;
+        currentMovement.player = Match.Instance.player;
     }
 
     private void OnDestroy()
@@ -27,7 +27,7 @@ public class Bullet : MonoBehaviour
         {
             // Releases the looping sound source taken in BulletFactory.Create so it is not left
             // orphaned on the AudioManager object.
-            SingletonBehaviour<AudioManager>.Instance.RemoveManagedAudioSource(this.audioSource);
+            AudioManager.Instance.RemoveManagedAudioSource(this.audioSource);
         }
         if (currentMovement != null)
             currentMovement.Stop();
@@ -110,7 +110,7 @@ public class Bullet : MonoBehaviour
                 {
                     e.Hurt(data.isPlayerFinalAttackObject ? eHurtType.Ranged_Special :
                         eHurtType.Ranged_Normal, data.damage, false);
-                    SingletonBehaviour<AudioManager>.Instance.PlaySound(SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxEnemyHitSpecial));
+                    AudioManager.Instance.PlaySound(GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxEnemyHitSpecial));
                     if (data.destroyOnHit) DestroySelf();
                 }
             }

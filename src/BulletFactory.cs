@@ -19,14 +19,14 @@ public class BulletFactory
                 
         if (data.prefabName != null)
         {
-		    bullet = SingletonBehaviour<GameResources>.Instance.CreateInstanceByName(data.prefabName);
+		    bullet = GameResources.Instance.CreateInstanceByName(data.prefabName);
         }
         else
         {  
             // Legacy path: logged as an error but still builds a texture bullet with a polygon
             // collider so play goes on.
             Debug.LogError("textureName no longer supported on BULLETS. Bullet type '" + _type + "' texture name '" + data.textureName + "'");
-            bullet = SingletonBehaviour<GameResources>.Instance.InstantiateFromTexture(data.textureName);
+            bullet = GameResources.Instance.InstantiateFromTexture(data.textureName);
             bullet.gameObject.AddComponent<PolygonCollider2D>();
         }
         bullet.tag = "Bullet";
@@ -58,10 +58,10 @@ public class BulletFactory
 
         if (data.audioName != null)
         {
-            bulletScript.audioSource = SingletonBehaviour<AudioManager>.Instance.GetManagedAudioSource();
+            bulletScript.audioSource = AudioManager.Instance.GetManagedAudioSource();
             // Uses its own managed source, not the shared pool, so a looping sound can run for the
             // bullet's whole life and be released when it is destroyed.
-            SingletonBehaviour<AudioManager>.Instance.PlaySoundWithSource(bulletScript.audioSource, SingletonBehaviour<GameResources>.Instance.GetAudioClipByName(data.audioName), 
+            AudioManager.Instance.PlaySoundWithSource(bulletScript.audioSource, GameResources.Instance.GetAudioClipByName(data.audioName), 
 			    1.0f, 1.0f, 0.0f, data.loopAudio, true );
         }
 

@@ -13,7 +13,7 @@ public class BulletTetherRenderer : MonoBehaviour
 	void Start () 
     {
         lineRenderer = GetComponent<LineRenderer>();
-        player = SingletonBehaviour<Match>.Instance.player;
+        player = Match.Instance.player;
 	}
 
     public void Show()

@@ -70,8 +70,8 @@ public class DataAntiCheating
 			if (MetaGame.HasInstance)
 				MetaGame.Instance.avoidSaving = true;
 
-			if (SingletonBehaviour<UIManager>.HasInstance)
-				SingletonBehaviour<UIManager>.Instance.ShowAntiCheatPopup(message);
+			if (UIManager.HasInstance)
+				UIManager.Instance.ShowAntiCheatPopup(message);
 
 			throw new Exception(message);
 		}

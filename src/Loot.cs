@@ -51,7 +51,7 @@ public class Loot : MonoBehaviour {
 			if(OnLootCollected != null) {
                 OnLootCollected(data);
 			}
-            SingletonBehaviour<ComboTexts>.Instance.CreatePointsText(gameObject.transform.position, data.points, ScoreType.Treasure);
+            ComboTexts.Instance.CreatePointsText(gameObject.transform.position, data.points, ScoreType.Treasure);
 			if(other.gameObject.CompareTag("Thief")){
 				if(currentMovement!=null){
 					currentMovement.Stop();
@@ -69,7 +69,7 @@ public class Loot : MonoBehaviour {
 		while(progress<1){
 			// Lerps from the current position each frame, so the loot eases toward the player over
 			// about 0.25 s.
-			gameObject.transform.position = Vector3.Lerp(gameObject.transform.position, SingletonBehaviour<Match>.Instance.player.gameObject.transform.position, progress);
+			gameObject.transform.position = Vector3.Lerp(gameObject.transform.position, Match.Instance.player.gameObject.transform.position, progress);
 			progress += Time.deltaTime*(1/duration);
 			yield return null;
 		}
@@ -77,8 +77,8 @@ public class Loot : MonoBehaviour {
 	}
 
 	void OnDestroy() {
-		if(alreadyCollected && SingletonBehaviour<AudioManager>.HasInstance) {
-			SingletonBehaviour<AudioManager>.Instance.PlaySound(SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxLootCollect));
+		if(alreadyCollected && AudioManager.HasInstance) {
+			AudioManager.Instance.PlaySound(GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxLootCollect));
 		}
 		// The factory list is updated on every destruction path, including timeouts and scene
 		// teardown.

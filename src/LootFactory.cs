@@ -18,12 +18,12 @@ public class LootFactory{
 		LootData lootData = ConfigData.Instance.data.lootTypes[_type];
 		GameObject lootObj = null;
 		if (lootData.prefabName != null) {
-			lootObj = SingletonBehaviour<GameResources>.Instance.CreateInstanceByName(lootData.prefabName);
+			lootObj = GameResources.Instance.CreateInstanceByName(lootData.prefabName);
 		} else {
 			Debug.LogError("textureName no longer supported on LOOT. Loot type '" + _type + "' texture name '" + lootData.textureName + "'");
 			// Legacy texture path: it gets an added polygon collider so that pickup triggers still
 			// fire.
-			lootObj = SingletonBehaviour<GameResources>.Instance.InstantiateFromTexture(lootData.textureName);
+			lootObj = GameResources.Instance.InstantiateFromTexture(lootData.textureName);
 			lootObj.gameObject.AddComponent<PolygonCollider2D>();
 		}
 		lootObj.tag = "Loot";
@@ -43,7 +43,7 @@ public class LootFactory{
 
 		if(lootData.movements!=null){
 			item.currentMovement = lootObj.AddComponent<Movement>();
-			item.currentMovement.player = SingletonBehaviour<Match>.Instance.player;
+			item.currentMovement.player = Match.Instance.player;
 			item.currentMovement.Move(lootData.movements);
 		}
 

@@ -51,7 +51,7 @@ public class LootStage {
 						UnityEngine.Random.Range(limits.min.x, limits.max.x),
 						UnityEngine.Random.Range(limits.min.y, limits.max.y)
 					);
-					SingletonBehaviour<Match>.Instance.lootFactory.Create(item.Key, _dissapear_time, _position);
+					Match.Instance.lootFactory.Create(item.Key, _dissapear_time, _position);
 				}
 			}
 		}
@@ -64,7 +64,7 @@ public class LootStage {
 				float _x = limits.min.x;
 				for(int a=0; a<i.Length; ++a) {
 					if(i[a] != '.') {
-						SingletonBehaviour<Match>.Instance.lootFactory.Create(Loot.getLootName(i[a]), _dissapear_time, new Vector2(_x,_y));
+						Match.Instance.lootFactory.Create(Loot.getLootName(i[a]), _dissapear_time, new Vector2(_x,_y));
 					}
 					// A row one character long divides by zero, giving an infinite step. That is
 					// harmless only because no later cell uses it.
@@ -74,6 +74,6 @@ public class LootStage {
 				_y += (limits.min.y-limits.max.y) / (structuredLoot.Length-1);
 			}
 		}
-		SingletonBehaviour<AudioManager>.Instance.PlaySound(SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxLootAppear));
+		AudioManager.Instance.PlaySound(GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxLootAppear));
 	}
 }

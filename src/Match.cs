@@ -64,7 +64,7 @@ public class Match : SingletonBehaviour<Match> {
 			}
 			
 			if(OnPauseToggle != null) OnPauseToggle(_paused);
-			SingletonBehaviour<GameResources>.Instance.GarbageCollect();
+			GameResources.Instance.GarbageCollect();
 		}
 	}
 	float pauseTimeScale = 1;
@@ -110,18 +110,18 @@ public class Match : SingletonBehaviour<Match> {
 	/// </summary>
 	IEnumerator Execute() {		
 		InitGameStep1();
-		yield return SingletonBehaviour<ScreenTransitions>.Instance.FadeOutCoroutine(ScreenTransitions.ScreenTransitionType.cutout, 0.6f);
+		yield return ScreenTransitions.Instance.FadeOutCoroutine(ScreenTransitions.ScreenTransitionType.cutout, 0.6f);
 		// The tutorial always uses the default character and never shows character selection.
 		if(stageGroup == StageManager.StageGroup.tutorial){
 			MetaGame.Instance.character = MetaGame.defaultCharacter;
 			if(!MetaGame.Instance.IsCompletedTutorial) {
-				yield return SingletonBehaviour<UIManager>.Instance.InstantiateMultiStepMessage(Translator.TranslatorMultistepKeys.BeforeFirstTutorial, null, null, GameResourceName.popupMaster);
+				yield return UIManager.Instance.InstantiateMultiStepMessage(Translator.TranslatorMultistepKeys.BeforeFirstTutorial, null, null, GameResourceName.popupMaster);
 			}
 			
 		} else {
 			if(!MetaGame.Instance.IsFirstPlayDone) {
 				MetaGame.Instance.IsFirstPlayDone = true;
-				yield return SingletonBehaviour<UIManager>.Instance.InstantiateMultiStepMessage(Translator.TranslatorMultistepKeys.TutorialFirstPlay, null, null, GameResourceName.popupNinja);
+				yield return UIManager.Instance.InstantiateMultiStepMessage(Translator.TranslatorMultistepKeys.TutorialFirstPlay, null, null, GameResourceName.popupNinja);
 			}
 			
 			// A fresh match reuses the character last used to start a match. A continue keeps the
@@ -147,13 +147,13 @@ public class Match : SingletonBehaviour<Match> {
 		// Quest resets, the start event, the games-started count and the start power-up apply only
 		// to a fresh match. A restored continue goes through ContinueGame instead.
 		if(continueData == null) {
-			SingletonBehaviour<Quests>.Instance.CheckGenerateNewQuests();
-			SingletonBehaviour<Quests>.Instance.ResetQuestsThatHaveToBeCompletedOnASingleGame();
+			Quests.Instance.CheckGenerateNewQuests();
+			Quests.Instance.ResetQuestsThatHaveToBeCompletedOnASingleGame();
 			// publicate game start
 			if(OnMatchStart != null) OnMatchStart();
 			if(!IsTutorial){
 				MetaGame.Instance.numGamesStarted++;
-				matchStats.isQuestDailyBonusGame = SingletonBehaviour<Quests>.Instance.NumDailyBonusGamesLeft()>0;
+				matchStats.isQuestDailyBonusGame = Quests.Instance.NumDailyBonusGamesLeft()>0;
 				
 				if(MetaGame.Instance.powerupAtGameStart != null && MetaGame.Instance.powerupAtGameStart != string.Empty) {
 					powerUpFactory.ExecutePowerUp(ConfigData.Instance.GetPowerUpData(MetaGame.Instance.powerupAtGameStart));
@@ -182,7 +182,7 @@ public class Match : SingletonBehaviour<Match> {
 			while(!quitGame) {
 				ClearActiveElements();
 				yield return StartCoroutine(PlayerAlive());				
-				SingletonBehaviour<ComboTexts>.Instance.FadeAwayAllComboTexts();
+				ComboTexts.Instance.FadeAwayAllComboTexts();
 				yield return StartCoroutine(PlayerDead());				
 			}
 			
@@ -218,37 +218,37 @@ public class Match : SingletonBehaviour<Match> {
 				
 		if(IsTutorial){
 			MetaGame.Instance.IsCompletedTutorial = true;
-			yield return SingletonBehaviour<ScreenTransitions>.Instance.FadeInCoroutine(ScreenTransitions.ScreenTransitionType.fade, 0.15f);
+			yield return ScreenTransitions.Instance.FadeInCoroutine(ScreenTransitions.ScreenTransitionType.fade, 0.15f);
 			ClearAll();
 			RemoveRemaining();
 			MainMenuUI.InstantiateScreen();
 			if(!Application.isEditor && Application.platform != RuntimePlatform.Android){ 
-				SingletonBehaviour<GameManager>.Instance.socialControl.AttemptAuthenticate();
+				GameManager.Instance.socialControl.AttemptAuthenticate();
 			}
 		} else {
-			yield return SingletonBehaviour<ScreenTransitions>.Instance.FadeInCoroutine(ScreenTransitions.ScreenTransitionType.fade, 0.15f);
+			yield return ScreenTransitions.Instance.FadeInCoroutine(ScreenTransitions.ScreenTransitionType.fade, 0.15f);
 			ClearAll();
 			// Only non-tutorial rounds count as completed games.
 			MetaGame.Instance.numGamesCompleted++;
 			
 			// Coins are computed once here. ComputeCoins may use up a daily bonus game.
 			matchStats.ComputeCoins();
-			MetaGame.Instance.cash += SingletonBehaviour<Match>.Instance.matchStats.coins;
+			MetaGame.Instance.cash += Match.Instance.matchStats.coins;
 			
 			// The new-best popup needs at least wave 3 and a wave beyond the stored best for this
 			// stage.
 			if(matchStats.numWave > MetaGame.Instance.GetMaxRepelledWavesForStage(stageGroup.ToString()) && matchStats.numWave>=3){
-				SingletonBehaviour<ScreenTransitions>.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
+				ScreenTransitions.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
 				var newHighestWaveScreen = Popup_NewHighestWave.InstantiateScreen(playerPopupName);
 				yield return newHighestWaveScreen.WaitForClick();
-				yield return SingletonBehaviour<ScreenTransitions>.Instance.FadeInCoroutine(ScreenTransitions.ScreenTransitionType.fade, 0.15f);
+				yield return ScreenTransitions.Instance.FadeInCoroutine(ScreenTransitions.ScreenTransitionType.fade, 0.15f);
 			}
 			
-			if(SingletonBehaviour<Quests>.Instance.allCurrentQuestsCompleted) {
-				SingletonBehaviour<ScreenTransitions>.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
+			if(Quests.Instance.allCurrentQuestsCompleted) {
+				ScreenTransitions.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
 				var questMenuUI = QuestMenuUI.InstantiateScreen(true);
 				yield return questMenuUI.WaitForClick();
-				yield return SingletonBehaviour<ScreenTransitions>.Instance.FadeInCoroutine(ScreenTransitions.ScreenTransitionType.fade, 0.15f);
+				yield return ScreenTransitions.Instance.FadeInCoroutine(ScreenTransitions.ScreenTransitionType.fade, 0.15f);
 			}
 			// The hint shows after a death from drawing over an enemy in an early wave, at most
 			// once every configured number of such games. The countdown restarts whenever the
@@ -256,10 +256,10 @@ public class Match : SingletonBehaviour<Match> {
 			if(matchStats.numDeathsBecauseOfDrawingOverEnemy > 0 && matchStats.numWave <= ConfigData.Instance.data.tooCloseAlertMaxWave) {
 				if(MetaGame.Instance.numGamesBeforeNextDontRunIntoEnemiesAlert <= 0){
 					MetaGame.Instance.numGamesBeforeNextDontRunIntoEnemiesAlert = ConfigData.Instance.data.tooCloseAlertMinGamesBetweenAlerts;					
-					SingletonBehaviour<ScreenTransitions>.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
+					ScreenTransitions.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
 					var dontTouchEnemiesUI = TutorialDontTouchEnemies.InstantiateScreen();
 					yield return dontTouchEnemiesUI.WaitForClick();
-					yield return SingletonBehaviour<ScreenTransitions>.Instance.FadeInCoroutine(ScreenTransitions.ScreenTransitionType.fade, 0.15f);
+					yield return ScreenTransitions.Instance.FadeInCoroutine(ScreenTransitions.ScreenTransitionType.fade, 0.15f);
 				} else {
 					MetaGame.Instance.numGamesBeforeNextDontRunIntoEnemiesAlert--;
 				}
@@ -273,7 +273,7 @@ public class Match : SingletonBehaviour<Match> {
 			if(OnGameOver!=null) OnGameOver(matchStats.numContinuesLeft>0 ? "post_death_manual_exit" : "death");
 		}
 		
-		SingletonBehaviour<ScreenTransitions>.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
+		ScreenTransitions.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
 	}
 	
 	string powerupAfterContinue;
@@ -384,7 +384,7 @@ public class Match : SingletonBehaviour<Match> {
 	}
 	
 	void InitMatchUI(){
-		matchUI = SingletonBehaviour<UIManager>.Instance.InstantiateOnScreensContainer("Prefabs/UI/MatchUI").GetComponent<MatchUI>();
+		matchUI = UIManager.Instance.InstantiateOnScreensContainer("Prefabs/UI/MatchUI").GetComponent<MatchUI>();
 		matchUI.OnGameOverClicked += delegate() {		
 			quitGame = true;
 		};
@@ -394,8 +394,8 @@ public class Match : SingletonBehaviour<Match> {
 	}
 	
 	void DeinitMatchUI() {
-		if(!SingletonBehaviour<MatchUI>.HasInstance) return;
-		Destroy(SingletonBehaviour<MatchUI>.Instance.gameObject);
+		if(!MatchUI.HasInstance) return;
+		Destroy(MatchUI.Instance.gameObject);
 	}
 	
 	public void ClearAll() {
@@ -418,7 +418,7 @@ public class Match : SingletonBehaviour<Match> {
 		isPlaying = true;
 		// Back/cancel pauses only while alive. The action is removed on leaving, so menus between
 		// lives do not trigger a pause.
-		SingletonBehaviour<InputManager>.Instance.PushCancelAction(matchUI.PauseButtonClicked, matchUI);	
+		InputManager.Instance.PushCancelAction(matchUI.PauseButtonClicked, matchUI);	
 		
 		// The horde enumerator advances once per unpaused frame, so waves stop while paused or
 		// dead.
@@ -441,8 +441,8 @@ public class Match : SingletonBehaviour<Match> {
 		
 		isPlaying = false;
 
-		SingletonBehaviour<InputManager>.Instance.RemoveCancelAction(matchUI.PauseButtonClicked);
-		SingletonBehaviour<Quests>.Instance.SaveIfChanged();
+		InputManager.Instance.RemoveCancelAction(matchUI.PauseButtonClicked);
+		Quests.Instance.SaveIfChanged();
 	}
 	
 	/// <summary>
@@ -460,12 +460,12 @@ public class Match : SingletonBehaviour<Match> {
 		// A collection runs only when the horde has no enemies left, to avoid a hitch during
 		// combat.
 		if(!stageManager.hordeManager.hasEnemies){
-			SingletonBehaviour<GameResources>.Instance.GarbageCollect();
+			GameResources.Instance.GarbageCollect();
 		}
 	}
 	
 	void CollectLootStageStart(float unused) {
-		SingletonBehaviour<GameResources>.Instance.GarbageCollect();
+		GameResources.Instance.GarbageCollect();
 	}
 
 }

@@ -160,7 +160,7 @@ public class MatchStats  {
 			Debug.Log("bonus coins "+bonusCoins);
 			coins += bonusCoins;
 			
-			SingletonBehaviour<Quests>.Instance.ConsumeDailyBonusGameIfNecessary();
+			Quests.Instance.ConsumeDailyBonusGameIfNecessary();
 		}
 	}
 	

@@ -43,13 +43,13 @@ public class PlayerController {
 		}
 		// Two managed sources are kept so the looping draw sound and the slow-time sounds can be
 		// stopped independently; Deinit hands both back.
-		this.pathAudioSource = SingletonBehaviour<AudioManager>.Instance.GetManagedAudioSource();
-		this.slowTimeAudioSource = SingletonBehaviour<AudioManager>.Instance.GetManagedAudioSource();
+		this.pathAudioSource = AudioManager.Instance.GetManagedAudioSource();
+		this.slowTimeAudioSource = AudioManager.Instance.GetManagedAudioSource();
 	}
 
 	private Player player {
 		get {
-			return SingletonBehaviour<Match>.Instance.player;
+			return Match.Instance.player;
 		}
 	}
 
@@ -85,10 +85,10 @@ public class PlayerController {
 		player.OnLiveLost -= OnLiveLost;
 		MonoBehaviour.Destroy(this.pathRecordersGO);
 		if (this.pathAudioSource != null) {
-			SingletonBehaviour<AudioManager>.Instance.RemoveManagedAudioSource(this.pathAudioSource);
+			AudioManager.Instance.RemoveManagedAudioSource(this.pathAudioSource);
 		}
 		if (this.slowTimeAudioSource != null) {
-			SingletonBehaviour<AudioManager>.Instance.RemoveManagedAudioSource(this.slowTimeAudioSource);
+			AudioManager.Instance.RemoveManagedAudioSource(this.slowTimeAudioSource);
 		}
 	}
 
@@ -127,14 +127,14 @@ public class PlayerController {
 					lastDrawnTime = Time.unscaledTime;
 				}
 				// if no movement doesnt play sound
-				SingletonBehaviour<AudioManager>.Instance.SetManagedAudioSourceVolume(pathAudioSource, (1- Mathf.Clamp01(Time.unscaledTime - lastDrawnTime)) * 0.15f);
+				AudioManager.Instance.SetManagedAudioSourceVolume(pathAudioSource, (1- Mathf.Clamp01(Time.unscaledTime - lastDrawnTime)) * 0.15f);
 			}
 		} else if (Input.GetMouseButtonDown(0)) {
 
 			if (!isExecuting && player.data.dashImmediately) {
 				forceDash = true;
-				SingletonBehaviour<AudioManager>.Instance.PlaySound(
-					SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxBearDash),
+				AudioManager.Instance.PlaySound(
+					GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxBearDash),
 					0.25f);
 			}
 			
@@ -170,7 +170,7 @@ public class PlayerController {
 
 		bool tooCloseAlert = false;
 		// In early waves the recorder is told to warn when paths get too close.
-		if (SingletonBehaviour<Match>.Instance.matchStats.numWave < ConfigData.Instance.data.tooCloseAlertMaxWave) {
+		if (Match.Instance.matchStats.numWave < ConfigData.Instance.data.tooCloseAlertMaxWave) {
 			tooCloseAlert = true;
 		}
 		
@@ -191,12 +191,12 @@ public class PlayerController {
 			if (slowTimeAudioSource != null && slowTimeAudioSource.isPlaying) {
 				slowTimeAudioSource.Stop();
 			}
-			SingletonBehaviour<AudioManager>.Instance.PlaySoundWithSource(slowTimeAudioSource,
-			                                                              SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxPowerUpSlowTimeSlowDown),
+			AudioManager.Instance.PlaySoundWithSource(slowTimeAudioSource,
+			                                                              GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxPowerUpSlowTimeSlowDown),
 			                                                              1, 1, 0.25f);
 		}
-		SingletonBehaviour<AudioManager>.Instance.PlaySoundWithSource(pathAudioSource, 
-		                                                              SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxDrawPath),
+		AudioManager.Instance.PlaySoundWithSource(pathAudioSource, 
+		                                                              GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxDrawPath),
 		                                                              0.25f, 1, 0, true);
 	}
 	
@@ -219,8 +219,8 @@ public class PlayerController {
 			slowTimeAudioSource.Stop();
 			//only play sound if was enough time
 			if (Time.unscaledTime - slowMoStartTime >= 0.25f) {
-				SingletonBehaviour<AudioManager>.Instance.PlaySoundWithSource(slowTimeAudioSource, 
-				                                                              SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxPowerUpSlowTimeSpeedUp));
+				AudioManager.Instance.PlaySoundWithSource(slowTimeAudioSource, 
+				                                                              GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxPowerUpSlowTimeSpeedUp));
 			}
 		}
 		pathAudioSource.Stop();

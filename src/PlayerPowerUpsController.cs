@@ -81,15 +81,15 @@ public class PlayerPowerUpsController : MonoBehaviour {
 
 	private void EndOfInvincibility() {
 		PowerUpData data = ConfigData.Instance.GetPowerUpData(PowerUpType.hitAllEnemies.ToString());
-		Vector3 pos = SingletonBehaviour<Match>.Instance.player.transform.position;
+		Vector3 pos = Match.Instance.player.transform.position;
 		float dt = ConfigData.Instance.data.endOfInvincibilityDestroyDistance;
-		SingletonBehaviour<Match>.Instance.enemyFactory.HurtAllWithinDistance(data.value, pos, dt);
-		SingletonBehaviour<Match>.Instance.bulletFactory.DestroyAllWithinDistance(pos, dt);
+		Match.Instance.enemyFactory.HurtAllWithinDistance(data.value, pos, dt);
+		Match.Instance.bulletFactory.DestroyAllWithinDistance(pos, dt);
 
-		GameObject go = SingletonBehaviour<GameResources>.Instance.CreateInstance(GameResourceName.pfxEndOfVengeance, pos);
+		GameObject go = GameResources.Instance.CreateInstance(GameResourceName.pfxEndOfVengeance, pos);
 		MonoBehaviour.Destroy(go, data.secondsItLasts);
-		SingletonBehaviour<AudioManager>.Instance.PlaySound(
-			SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxPowerUpDestroyAll));
+		AudioManager.Instance.PlaySound(
+			GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxPowerUpDestroyAll));
 	}
 
 	public void RemovePowerUp(PowerUpType type) {

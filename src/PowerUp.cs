@@ -25,8 +25,8 @@ public class PowerUp : MonoBehaviour {
 
 	private void OnTriggerEnter2D(Collider2D other) {
 		// Pickups are ignored while a life is being lost.
-		if (other.gameObject.CompareTag("Player") && !SingletonBehaviour<Match>.Instance.player.IsLiveLost) {
-			SingletonBehaviour<Match>.Instance.powerUpFactory.ExecutePowerUp(this.data);
+		if (other.gameObject.CompareTag("Player") && !Match.Instance.player.IsLiveLost) {
+			Match.Instance.powerUpFactory.ExecutePowerUp(this.data);
 			Destroy(gameObject);
 		}
 	}

@@ -17,7 +17,7 @@ public class PowerUpFactory {
 
 		PowerUpData data = ConfigData.Instance.data.powerUpTypes[_type];
 
-		GameObject go = SingletonBehaviour<GameResources>.Instance.CreateInstanceByName(data.prefabName);
+		GameObject go = GameResources.Instance.CreateInstanceByName(data.prefabName);
 		go.tag = "PowerUp";
 		go.name = "PowerUp " + _type;
 		go.transform.parent = this.powerupContainer.transform;
@@ -34,7 +34,7 @@ public class PowerUpFactory {
 
 		if (data.movements != null) {
 			component.currentMovement = go.AddComponent<Movement>();
-			component.currentMovement.player = SingletonBehaviour<Match>.Instance.player;
+			component.currentMovement.player = Match.Instance.player;
 			component.currentMovement.Move(data.movements);
 		}
 
@@ -42,65 +42,65 @@ public class PowerUpFactory {
 	}
 
 	public void ExecutePowerUp(PowerUpData data) {
-		Vector3 pos = SingletonBehaviour<Match>.Instance.player.transform.position;
+		Vector3 pos = Match.Instance.player.transform.position;
 		// Types are compared as enum names; any name not handled here does nothing.
 		if (data.type == PowerUpType.hitAllEnemies.ToString()) {
 			
-			SingletonBehaviour<Match>.Instance.enemyFactory.HurtAll(data.value);
+			Match.Instance.enemyFactory.HurtAll(data.value);
 
-			SingletonBehaviour<Match>.Instance.bulletFactory.DestroyAll();
+			Match.Instance.bulletFactory.DestroyAll();
 
-			GameObject go = SingletonBehaviour<GameResources>.Instance.CreateInstance(GameResourceName.pfxHitAllEnemies, pos);
+			GameObject go = GameResources.Instance.CreateInstance(GameResourceName.pfxHitAllEnemies, pos);
 			MonoBehaviour.Destroy(go, data.secondsItLasts);
-			SingletonBehaviour<AudioManager>.Instance.PlaySound(
-				SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxPowerUpDestroyAll));
+			AudioManager.Instance.PlaySound(
+				GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxPowerUpDestroyAll));
 
 		} else if (data.type == PowerUpType.slowMotion.ToString()) {
-			SingletonBehaviour<Match>.Instance.player.powerUpsController.AddPowerUp(PowerUpType.slowMotion, data.secondsItLasts);
+			Match.Instance.player.powerUpsController.AddPowerUp(PowerUpType.slowMotion, data.secondsItLasts);
 			
-			GameObject go = SingletonBehaviour<GameResources>.Instance.CreateInstance(GameResourceName.pfxSlowMotion, pos);
-			go.GetComponent<PowerUpEffect>().Init(SingletonBehaviour<Match>.Instance.player, PowerUpType.slowMotion);
-			go.transform.SetParent(SingletonBehaviour<Match>.Instance.player.transform);
+			GameObject go = GameResources.Instance.CreateInstance(GameResourceName.pfxSlowMotion, pos);
+			go.GetComponent<PowerUpEffect>().Init(Match.Instance.player, PowerUpType.slowMotion);
+			go.transform.SetParent(Match.Instance.player.transform);
 			MonoBehaviour.Destroy(go, data.secondsItLasts);
-			SingletonBehaviour<AudioManager>.Instance.PlaySound(
-				SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxPowerUpSlowTimeHit));
+			AudioManager.Instance.PlaySound(
+				GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxPowerUpSlowTimeHit));
 
 		} else if (data.type == PowerUpType.armor.ToString()) {
-			SingletonBehaviour<Match>.Instance.player.powerUpsController.AddPowerUp(PowerUpType.armor, data.secondsItLasts);
+			Match.Instance.player.powerUpsController.AddPowerUp(PowerUpType.armor, data.secondsItLasts);
 			
-			GameObject go = SingletonBehaviour<GameResources>.Instance.CreateInstance(GameResourceName.pfxArmor, pos);
-			go.GetComponent<PowerUpEffect>().Init(SingletonBehaviour<Match>.Instance.player, PowerUpType.armor);
-			go.transform.SetParent(SingletonBehaviour<Match>.Instance.player.transform);
+			GameObject go = GameResources.Instance.CreateInstance(GameResourceName.pfxArmor, pos);
+			go.GetComponent<PowerUpEffect>().Init(Match.Instance.player, PowerUpType.armor);
+			go.transform.SetParent(Match.Instance.player.transform);
 			MonoBehaviour.Destroy(go, data.secondsItLasts);
-			SingletonBehaviour<AudioManager>.Instance.PlaySound(
-				SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxPowerUpShield));
+			AudioManager.Instance.PlaySound(
+				GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxPowerUpShield));
 
 		} else if (data.type == PowerUpType.invincibility.ToString()) {
-			SingletonBehaviour<Match>.Instance.player.powerUpsController.AddPowerUp(PowerUpType.invincibility, data.secondsItLasts);
+			Match.Instance.player.powerUpsController.AddPowerUp(PowerUpType.invincibility, data.secondsItLasts);
 
 			// do the audio special because if other powerup is used we need to stop this audio and play new one
-			AudioSource invincibilityAudioSource = SingletonBehaviour<AudioManager>.Instance.GetManagedAudioSource();
+			AudioSource invincibilityAudioSource = AudioManager.Instance.GetManagedAudioSource();
 			GameResourceAudioName invincibilitySFX = GameResourceAudioName.sfxPowerUpInvincibility;
 			bool invincibilityLoop = true;
 			
-			if (SingletonBehaviour<MatchUI>.HasInstance) {
-				VengeanceMode vengeanceController = SingletonBehaviour<MatchUI>.Instance.vengeanceMode;
+			if (MatchUI.HasInstance) {
+				VengeanceMode vengeanceController = MatchUI.Instance.vengeanceMode;
 				if (vengeanceController.IsVengeanceActive && vengeanceController.IsVengeanceFinal) {
 					invincibilitySFX = GameResourceAudioName.sfxVengeanceFinal;
 					invincibilityLoop = false;
 				}
 			}
 			
-			SingletonBehaviour<AudioManager>.Instance.PlaySoundWithSource(
+			AudioManager.Instance.PlaySoundWithSource(
 				invincibilityAudioSource,
-				SingletonBehaviour<GameResources>.Instance.GetAudioClip(invincibilitySFX), 1, 1, 0, invincibilityLoop);
+				GameResources.Instance.GetAudioClip(invincibilitySFX), 1, 1, 0, invincibilityLoop);
 	
 			// The removal handler stays on the player's controller, where the null check makes the
 			// later calls do nothing; the pause handler leaves the static event with the source.
 			System.Action<bool> onPauseToggle = null;
-			SingletonBehaviour<Match>.Instance.player.powerUpsController.OnPowerUpRemoved += delegate(PowerUpType type) {
+			Match.Instance.player.powerUpsController.OnPowerUpRemoved += delegate(PowerUpType type) {
 				if (invincibilityAudioSource != null) {
-					SingletonBehaviour<AudioManager>.Instance.RemoveManagedAudioSource(invincibilityAudioSource);
+					AudioManager.Instance.RemoveManagedAudioSource(invincibilityAudioSource);
 					invincibilityAudioSource = null;
 					Match.OnPauseToggle -= onPauseToggle;
 				}
@@ -116,9 +116,9 @@ public class PowerUpFactory {
 				}
 			};
 
-			GameObject go = SingletonBehaviour<GameResources>.Instance.CreateInstance(GameResourceName.pfxInvincibility, pos);
-			go.GetComponent<PowerUpEffect>().Init(SingletonBehaviour<Match>.Instance.player, PowerUpType.invincibility);
-			go.transform.SetParent(SingletonBehaviour<Match>.Instance.player.transform);
+			GameObject go = GameResources.Instance.CreateInstance(GameResourceName.pfxInvincibility, pos);
+			go.GetComponent<PowerUpEffect>().Init(Match.Instance.player, PowerUpType.invincibility);
+			go.transform.SetParent(Match.Instance.player.transform);
 			// The effect is also destroyed early by PowerUpEffect when the power-up is removed.
 			MonoBehaviour.Destroy(go, data.secondsItLasts);
 

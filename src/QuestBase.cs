@@ -85,7 +85,7 @@ public abstract class QuestBase {
 
 	public bool IsTutorialOrWrongStage() {
 		// If you are in tutorial, then is tutorial quest.
-		if (SingletonBehaviour<Match>.HasInstance && SingletonBehaviour<Match>.Instance.IsTutorial) {
+		if (Match.HasInstance && Match.Instance.IsTutorial) {
 			return true;
 		}
 		// Quests tied to a stage count as wrong when a different stage is selected.
@@ -107,6 +107,6 @@ public abstract class QuestBase {
 
 	// override this method if the card you are using has a specific icon
 	public virtual GameObject InstantiateIcon() {
-		return SingletonBehaviour<GameResources>.Instance.CreateInstance(GameResourceName.questIconDefault);
+		return GameResources.Instance.CreateInstance(GameResourceName.questIconDefault);
 	}
 }

@@ -82,9 +82,9 @@ public class StageManager
 		// on it with all current quests done. E.g. required 3: quest 4 unlocks, quest 3 only when
 		// completed.
 		bool unlock = questNumber <= 0
-		|| SingletonBehaviour<Quests>.Instance.metagameData.numQuest > questNumber
-		|| ((SingletonBehaviour<Quests>.Instance.metagameData.numQuest == questNumber)
-		&& SingletonBehaviour<Quests>.Instance.allCurrentQuestsCompleted);
+		|| Quests.Instance.metagameData.numQuest > questNumber
+		|| ((Quests.Instance.metagameData.numQuest == questNumber)
+		&& Quests.Instance.allCurrentQuestsCompleted);
 		if (unlock)
 		{
 			// Unlocks persist, so later calls return true from the check above without re-raising
@@ -170,7 +170,7 @@ public class StageManager
 				throw new Exception("iconPrefab can't be null");
 			}
 
-			if (!SingletonBehaviour<GameResources>.Instance.HasPrefab(stageData.iconPrefab))
+			if (!GameResources.Instance.HasPrefab(stageData.iconPrefab))
 			{
 				throw new System.Exception("iconPrefab '" + stageData.iconPrefab + "' is undefined");
 			}

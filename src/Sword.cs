@@ -21,7 +21,7 @@ public class Sword : MonoBehaviour
 			// The slice sound only plays when Hurt reports the hit landed.
 			if (enemy.Hurt(hurtType, damage, false))
 			{
-				SingletonBehaviour<AudioManager>.Instance.PlaySound(SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxBearSlice01), 1f, Random.Range(0.95f, 1.05f), 0f, false, true);
+				AudioManager.Instance.PlaySound(GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxBearSlice01), 1f, Random.Range(0.95f, 1.05f), 0f, false, true);
 			}
 
 		}
