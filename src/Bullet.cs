@@ -78,11 +78,9 @@ public class Bullet : MonoBehaviour
 
     public void SetPlayerBulletComponents()
     {
-        GameObject o = gameObject;
-
-        if (o.GetComponent<Rigidbody2D>() == null)
+        if (gameObject.GetComponent<Rigidbody2D>() == null)
         {
-            Rigidbody2D body = o.AddComponent<Rigidbody2D>();
+            Rigidbody2D body = gameObject.AddComponent<Rigidbody2D>();
             // A dynamic body with zero gravity and high drag is what lets trigger contacts
             // register; the drag keeps physics from pushing the bullet, whose Movement moves it.
             body.isKinematic = false;
@@ -92,7 +90,7 @@ public class Bullet : MonoBehaviour
             body.collisionDetectionMode = CollisionDetectionMode2D.Continuous;
         }
 
-        CircleCollider2D collider = o.GetComponent<CircleCollider2D>();
+        CircleCollider2D collider = gameObject.GetComponent<CircleCollider2D>();
         if(collider != null)
             collider.isTrigger = true;
     }

@@ -9,7 +9,7 @@ public class EffectManagers : SingletonBehaviour<EffectManagers>
 	public static EffectManagers Create(Transform parentTransform)
 	{
 		var prefab = Resources.Load<GameObject>("Prefabs/EffectManagers");
-		var gameObject = (GameObject) Instantiate(prefab);
+		var gameObject = Instantiate(prefab);
 		gameObject.transform.parent = parentTransform;
 		return gameObject.GetComponent<EffectManagers>();
 	}

@@ -430,9 +430,9 @@ public class Enemy : MonoBehaviour {
                 if (Time.time >= hurtTimer) {
                     // item drops here
                     if (data.lootDrop != null && UnityEngine.Random.Range(0, data.lootChance) == 0) {
-                        string point_type = data.lootDrop[UnityEngine.Random.Range(0, data.lootDrop.Length)];
-                        if (point_type != "null") {
-                            Match.Instance.lootFactory.Create(point_type, Time.time + data.lootSeconds, (Vector2)this.transform.position);
+                        string lootType = data.lootDrop[UnityEngine.Random.Range(0, data.lootDrop.Length)];
+                        if (lootType != "null") {
+                            Match.Instance.lootFactory.Create(lootType, Time.time + data.lootSeconds, (Vector2)this.transform.position);
                         }
                     }
                     Destroy(this.gameObject, 0.00f);

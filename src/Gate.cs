@@ -42,8 +42,7 @@ public class GateFactory{
 	
 	public void ClearAll(){
 		foreach(KeyValuePair<string, Gate> dataPair in allGates){
-			Gate g = dataPair.Value;
-			g.DestroyGameObject();
+			dataPair.Value.DestroyGameObject();
 		}
 		allGates.Clear();
 	}

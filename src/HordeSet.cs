@@ -44,12 +44,12 @@ public class HordeSet {
 		nextPosition = 0;
 		nextMoveTime = 0;
 		currentPosition = initPosition;
-		int num = 0;
+		int hordeSetNum = 0;
 		for (int row = 0; row < enemies.Length; row++) {
 			for (int column = 0; column < enemies[row].Length; column++) {
 				if (enemies[row][column] != '.') {
 					Vector2 position = initPosition + new Vector2(column, -row) * spacing;
-					Match.Instance.enemyFactory.Create(Enemy.getEnemyName(enemies[row][column]), position, 0, this, num++);
+					Match.Instance.enemyFactory.Create(Enemy.getEnemyName(enemies[row][column]), position, 0, this, hordeSetNum++);
 				}
 			}
 		}

@@ -96,11 +96,11 @@ public class HordeGate {
 				}
 				numEnemiesLeftForThisIndex = enemies[currentEnemyArrayIndex].amount;
 			}
-			HordeGateEnemies _h = enemies[currentEnemyArrayIndex];
-			if (_h.type != WaitCommand) {
-				Match.Instance.enemyFactory.CreateAtGate (name, _h.type);
+			HordeGateEnemies gateEnemies = enemies[currentEnemyArrayIndex];
+			if (gateEnemies.type != WaitCommand) {
+				Match.Instance.enemyFactory.CreateAtGate (name, gateEnemies.type);
 			}
-			nextEnemyTime = Time.time + _h.secondsBetweenEnemies;
+			nextEnemyTime = Time.time + gateEnemies.secondsBetweenEnemies;
 			numEnemiesLeftForThisIndex--;
 		}
 	}
@@ -151,20 +151,20 @@ public class HordePowerUp
 		{
             if (!(Match.Instance.player && Match.Instance.arena)) yield break;
 
-			var _mm = powerUpLimits != null ? powerUpLimits : Match.Instance.arena.data.defaultRandomPowerUpLimits;
+			var limits = powerUpLimits != null ? powerUpLimits : Match.Instance.arena.data.defaultRandomPowerUpLimits;
 			//generate valid position in 50 tries
 			var tries = 50;
-			var _pos = Vector2.zero;
+			var position = Vector2.zero;
             while (tries-- > 0)
 			{
-			    _pos = _mm.GetRandomPosition();
-			    if (Vector2.Distance(_pos, Match.Instance.player.transform.position) >=
+			    position = limits.GetRandomPosition();
+			    if (Vector2.Distance(position, Match.Instance.player.transform.position) >=
 			        Match.Instance.arena.data.minDistanceToPowerUp)
 			    {
 			        break;
 			    }
 			}
-			Match.Instance.powerUpFactory.Create(type,_pos); 
+			Match.Instance.powerUpFactory.Create(type,position); 
 		}
 	}
 }

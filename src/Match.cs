@@ -193,10 +193,10 @@ public class Match : SingletonBehaviour<Match> {
 			if(matchStats.numContinuesLeft>0) {
 				// you can use a continue
 				// will you use it?
-				bool waitForCharacterSelection = true;
+				bool waitForContinueChoice = true;
 				var gameContinueUI = GameContinueUI.InstantiateScreen();
 				gameContinueUI.OnContinueButtonClicked += () => {					
-					waitForCharacterSelection = false;
+					waitForContinueChoice = false;
 					quitGame = false; // reset quit game flag
 					ClearActiveElements();
 					Destroy(player.gameObject);
@@ -206,9 +206,9 @@ public class Match : SingletonBehaviour<Match> {
 					
 				};
 				gameContinueUI.OnGiveUpButtonClicked += () => {					
-					waitForCharacterSelection = false;
+					waitForContinueChoice = false;
 				};
-				while(waitForCharacterSelection) {
+				while(waitForContinueChoice) {
 					yield return null;
 				}
 				

@@ -240,7 +240,7 @@ public class MatchStats  {
 		return persistenceData.usedCharacters.Contains(character);
 	}
 
-	public void SetStageName(string SetStageName){
-		persistenceData.stage = SetStageName;
+	public void SetStageName(string stageName){
+		persistenceData.stage = stageName;
 	}
 }

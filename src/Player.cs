@@ -182,7 +182,7 @@ public class Player : MonoBehaviour
 	/// Holds a pending score update open across the 0.25 s wait so LiveLostCoroutine does not
 	/// complete a lost life before the combo total text is created.
 	/// </summary>
-	private IEnumerator CollapseComboTexts(int totalComboScore, int totalComboMultiplier)
+	private IEnumerator CollapseComboTexts(int totalComboScore, int combo)
 	{
 		if(totalComboScore <= 0) {
 			yield break;
@@ -195,7 +195,7 @@ public class Player : MonoBehaviour
 		// Multiplier index is combo-1, clamped to the last entry. Example: with comboMultPerHit of
 		// length 3, a combo of 5 uses index 2. A combo of zero with a positive score would index
 		// -1.
-		float totalComboMult = totalComboMultiplier - 1 >= data.comboMultPerHit.Length ? data.comboMultPerHit[data.comboMultPerHit.Length - 1] : data.comboMultPerHit[totalComboMultiplier - 1];
+		float totalComboMult = combo - 1 >= data.comboMultPerHit.Length ? data.comboMultPerHit[data.comboMultPerHit.Length - 1] : data.comboMultPerHit[combo - 1];
 		int addPoints = (int)(totalComboScore * totalComboMult);
 		ComboTexts.Instance.CreateComboTotalText(Match.Instance.player.transform.position, addPoints, ScoreType.Enemies);
 		DecWaitForScoreUpdate();
@@ -208,12 +208,12 @@ public class Player : MonoBehaviour
 		}
 
 		float progressToNode = 0;
-		float previousArrivalTime = Time.time;
+		float dashStartTime = Time.time;
 		while(progressToNode < 1) {
 			// Progress is elapsed time over travel time (distance / speed). Example: distance 4 at
 			// speed 8 takes 0.5 s, so 0.25 s in gives 0.5. The last step can overshoot 1, and Lerp
 			// clamps it to the end position.
-			progressToNode = (Time.time - previousArrivalTime) / (Vector3.Distance(startPosition, endPosition) / currentSpeed);
+			progressToNode = (Time.time - dashStartTime) / (Vector3.Distance(startPosition, endPosition) / currentSpeed);
 			Vector3 targetPosition = Vector3.Lerp(startPosition, endPosition, progressToNode);
 			gameObject.transform.position = targetPosition;
 			yield return null;
@@ -291,7 +291,7 @@ public class Player : MonoBehaviour
 			float thisStepStart = pathTraveled;
 			float thisStepEnd = thisStepStart + Vector2.Distance(nodeStartPos, currentNode.pos);
 
-			Vector3 moveAngle = (currentNode.pos - nodeStartPos).normalized;
+			Vector3 moveDirection = (currentNode.pos - nodeStartPos).normalized;
 
 			float anglePos = 0f;
 
@@ -330,7 +330,7 @@ public class Player : MonoBehaviour
 
 					break; // break while
 				} else {
-					Vector2 newPos = gameObject.transform.position + moveAngle * (moveThisStep);
+					Vector2 newPos = gameObject.transform.position + moveDirection * (moveThisStep);
 					pathTraveled += Vector2.Distance(gameObject.transform.position, newPos);
 
 					leftSwordTrailTest.PathTraveled(pathTraveled);

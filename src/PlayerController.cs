@@ -61,7 +61,7 @@ public class PlayerController {
 		
 		// The cursor is built per call, so the sword and brush scales follow the current player
 		// data and character store.
-		GameObject go = (GameObject)MonoBehaviour.Instantiate(Resources.Load<GameObject>("Prefabs/Player/BearGhost"));
+		GameObject go = MonoBehaviour.Instantiate(Resources.Load<GameObject>("Prefabs/Player/BearGhost"));
 		this.playerCursor = go.GetComponent<PlayerCursor>();
 		
 		this.playerCursor.trail.minWidth = player.data.pathBrushMinWidth;

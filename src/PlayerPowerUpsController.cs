@@ -82,9 +82,9 @@ public class PlayerPowerUpsController : MonoBehaviour {
 	private void EndOfInvincibility() {
 		PowerUpData data = ConfigData.Instance.GetPowerUpData(PowerUpType.hitAllEnemies.ToString());
 		Vector3 pos = Match.Instance.player.transform.position;
-		float dt = ConfigData.Instance.data.endOfInvincibilityDestroyDistance;
-		Match.Instance.enemyFactory.HurtAllWithinDistance(data.value, pos, dt);
-		Match.Instance.bulletFactory.DestroyAllWithinDistance(pos, dt);
+		float destroyDistance = ConfigData.Instance.data.endOfInvincibilityDestroyDistance;
+		Match.Instance.enemyFactory.HurtAllWithinDistance(data.value, pos, destroyDistance);
+		Match.Instance.bulletFactory.DestroyAllWithinDistance(pos, destroyDistance);
 
 		GameObject go = GameResources.Instance.CreateInstance(GameResourceName.pfxEndOfVengeance, pos);
 		MonoBehaviour.Destroy(go, data.secondsItLasts);

@@ -60,8 +60,6 @@ public class QuestKillEnemiesWhileUsingPowerup : QuestKillEnemies {
 	public override bool Conditional(EnemyData enemyData, eHurtType hurtType)
 	{
 		//here is the conditional!			
-		bool hasPowerUp = Match.Instance.player.powerUpsController.HasPowerUpByName(data.config.parameters[1]);
-		
-		return hasPowerUp;
+		return Match.Instance.player.powerUpsController.HasPowerUpByName(data.config.parameters[1]);
 	}
 }
