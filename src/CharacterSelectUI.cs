@@ -19,13 +19,13 @@ public class CharacterSelectUI : MonoBehaviour
 	{
 		// Padding goes first and last so the end characters can be centered; carousel indices
 		// still match allCharacterUI because the padding is not in that list.
-		SingletonBehaviour<UIManager>.Instance.InstantiateAsChildOf("Prefabs/UI/CharacterSelectPaddingUI", charactersContainer.transform);
+		UIManager.Instance.InstantiateAsChildOf("Prefabs/UI/CharacterSelectPaddingUI", charactersContainer.transform);
 
 		// Stays at 0 (the first character) when the current character is not in the config.
 		int forceCharacterSelect = 0;
 		foreach (var item in ConfigData.Instance.data.characters)
 		{
-			CharacterUI characterUI = SingletonBehaviour<UIManager>.Instance.InstantiateAsChildOf("Prefabs/UI/CharacterUI", charactersContainer.transform).GetComponent<CharacterUI>();
+			CharacterUI characterUI = UIManager.Instance.InstantiateAsChildOf("Prefabs/UI/CharacterUI", charactersContainer.transform).GetComponent<CharacterUI>();
 			characterUI.Init(item.Key, item.Value);
 			characterUI.OnCharacterClick += OnCharacterClick;
 			allCharacterUI.Add(characterUI);
@@ -36,7 +36,7 @@ public class CharacterSelectUI : MonoBehaviour
 			}
 		}
 
-		SingletonBehaviour<UIManager>.Instance.InstantiateAsChildOf("Prefabs/UI/CharacterSelectPaddingUI", charactersContainer.transform);
+		UIManager.Instance.InstantiateAsChildOf("Prefabs/UI/CharacterSelectPaddingUI", charactersContainer.transform);
 		carouselScroll.OnHighlightChanged += OnHighlightChanged;
 		carouselScroll.OnSelectionChanged += OnSelectionChanged;
 
@@ -97,7 +97,7 @@ public class CharacterSelectUI : MonoBehaviour
 		if (OnCharacterChanged != null)
 			OnCharacterChanged(allCharacterUI[newItem].characterName);
 
-		SingletonBehaviour<AudioManager>.Instance.PlaySound(SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxDojoBearSwitch));
+		AudioManager.Instance.PlaySound(GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxDojoBearSwitch));
 	}
 
 	void OnCharacterClick(CharacterUI characterUI)

@@ -32,7 +32,7 @@ public class CharacterUI : MonoBehaviour
 		// not set.
 		if (data.menuPrefab != null)
 		{
-			GameObject menuPrefab = SingletonBehaviour<GameResources>.Instance.CreateInstanceByName(data.menuPrefab);
+			GameObject menuPrefab = GameResources.Instance.CreateInstanceByName(data.menuPrefab);
 			menuPrefab.transform.SetParent(imageContainer.transform, false);
 			characterAnimator = menuPrefab.GetComponent<Animator>();
 
@@ -118,7 +118,7 @@ public class CharacterUI : MonoBehaviour
 			if (itemData.itemPrefab != string.Empty)
 			{
 				// The item prefab is built only to read its sprite, then destroyed at once.
-				GameObject itemGo = SingletonBehaviour<GameResources>.Instance.CreateInstanceByName(itemData.itemPrefab);
+				GameObject itemGo = GameResources.Instance.CreateInstanceByName(itemData.itemPrefab);
                 Sprite newSprite = itemGo.GetComponent<SpriteRenderer>().sprite;
                 GameObject.Destroy(itemGo);
 

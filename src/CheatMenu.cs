@@ -33,8 +33,8 @@ public class CheatMenu : MonoBehaviour
 
         int height = fontSize * 2;
         var width = fontSize * 15;
-		if (GUI.Button(new Rect(0, Screen.height - height * 0.75f, width, height * 0.75f), "Cheats - " + (SingletonBehaviour<GameManager>.Instance.info.IsCloudBuild ?
-		    "Cloud Build: " + SingletonBehaviour<GameManager>.Instance.info.BuildNumber : "Manual Build")))
+		if (GUI.Button(new Rect(0, Screen.height - height * 0.75f, width, height * 0.75f), "Cheats - " + (GameManager.Instance.info.IsCloudBuild ?
+		    "Cloud Build: " + GameManager.Instance.info.BuildNumber : "Manual Build")))
         {
 			menuOn = !menuOn;
 		}
@@ -65,9 +65,9 @@ public class CheatMenu : MonoBehaviour
 				text += "\n" + tab + "Number of Games Completed: " + metadata.numGamesCompleted;
 				text += "\n" + tab + "Social ID: " + metadata.SocialID;
 				text += "\n" + tab + "Playfab ID: " + metadata.PlayfabID;
-				text += "\n" + tab + "User ID: " + SingletonBehaviour<GameManager>.Instance.info.UserID;
-				text += "\n" + tab + "Original ID: " + SingletonBehaviour<GameManager>.Instance.info.OriginalUserID;
-				text += "\n" + tab + "Build #: " + SingletonBehaviour<GameManager>.Instance.info.BuildNumber;
+				text += "\n" + tab + "User ID: " + GameManager.Instance.info.UserID;
+				text += "\n" + tab + "Original ID: " + GameManager.Instance.info.OriginalUserID;
+				text += "\n" + tab + "Build #: " + GameManager.Instance.info.BuildNumber;
 				text += "\n" + tab + "Coins: " + metadata.cash;
 				text += "\n" + tab + "Coin Spent: " + metadata.lifetimeCoinsSpent;
 				text += "\n" + tab + "Max Wave: " + metadata.maxRepelledWaves;
@@ -94,7 +94,7 @@ public class CheatMenu : MonoBehaviour
 				CheatButton (ref buttonRect, "YES I WANT TO RESET", delegate {
 					tryingToReset = false;
 					PlayerPrefs.DeleteAll ();
-					SingletonBehaviour<GameManager>.Instance.Quit();
+					GameManager.Instance.Quit();
 				});
 
 				return;
@@ -144,7 +144,7 @@ public class CheatMenu : MonoBehaviour
 					MetaGame.Instance.SetItemTokens(item.Key, item.Value.numTokensToUnlock);
 				}
 				
-				if ( SingletonBehaviour<CustomizeUI>.HasInstance ) SingletonBehaviour<CustomizeUI>.Instance.RefreshUI();
+				if ( CustomizeUI.HasInstance ) CustomizeUI.Instance.RefreshUI();
 			});
 			
 			CheatButton (ref buttonRect, "Upgrade all Skills +1", delegate {				
@@ -161,28 +161,28 @@ public class CheatMenu : MonoBehaviour
 					}
 				}
 				
-				if ( SingletonBehaviour<StoreUI>.HasInstance ) SingletonBehaviour<StoreUI>.Instance.RefreshUI();
+				if ( StoreUI.HasInstance ) StoreUI.Instance.RefreshUI();
 			});
 
             CheatButton(ref buttonRect, "Skip current quests set", delegate
             {
-                SingletonBehaviour<Quests>.Instance.GenerateNewQuests();
-                SingletonBehaviour<GameManager>.Instance.notifications.notificationSender.UnblockConfirmationCheck();
+                Quests.Instance.GenerateNewQuests();
+                GameManager.Instance.notifications.notificationSender.UnblockConfirmationCheck();
             });
 
             CheatButton(ref buttonRect, "Complete current quests", delegate
             {
-                foreach (var quest in SingletonBehaviour<Quests>.Instance.currentQuests)
+                foreach (var quest in Quests.Instance.currentQuests)
                 {
-                    SingletonBehaviour<Quests>.Instance.QuestCompleted(quest);
+                    Quests.Instance.QuestCompleted(quest);
                 }
-                SingletonBehaviour<GameManager>.Instance.notifications.notificationSender.UnblockConfirmationCheck();
+                GameManager.Instance.notifications.notificationSender.UnblockConfirmationCheck();
             });
 
 		    CheatButton (ref buttonRect, "Allow quests replace by ad", delegate {
 				// MinValue means the wait has always passed, so the ad replacement is allowed at
 				// once.
-				SingletonBehaviour<Quests>.Instance.metagameData.resetTimeForUsingQuestReplacementAgain = System.DateTime.MinValue;
+				Quests.Instance.metagameData.resetTimeForUsingQuestReplacementAgain = System.DateTime.MinValue;
 		    });
 
 			// Second column: buttonY is the panel top and is not moved by the first column's
@@ -203,19 +203,19 @@ public class CheatMenu : MonoBehaviour
                 MetaGame.Instance.IsShowUpgradesTutorial = false;
 				MetaGame.Instance.SetCharacterSkill("smallNinja", "isUnlocked", 1);
 				MetaGame.Instance.SetCharacterSkill("teleportBear", "isUnlocked", 1);
-				SingletonBehaviour<GameManager>.Instance.Quit();
+				GameManager.Instance.Quit();
 			});
 
 		    // The label shows the action the click will perform, the opposite of the current
 		    // state.
-		    CheatButton (ref buttonRect, SingletonBehaviour<AdsManager>.Instance.showFakeAds ? "Allow Ads" : "Show fake ads", delegate
+		    CheatButton (ref buttonRect, AdsManager.Instance.showFakeAds ? "Allow Ads" : "Show fake ads", delegate
 		    {
-		        SingletonBehaviour<AdsManager>.Instance.showFakeAds = !SingletonBehaviour<AdsManager>.Instance.showFakeAds;
+		        AdsManager.Instance.showFakeAds = !AdsManager.Instance.showFakeAds;
 		    } );
 
 		    CheatButton (ref buttonRect, "Test notification in 60s", delegate 
 			{
-                SingletonBehaviour<GameManager>.Instance.notifications.notificationSender.SendNotification("Bushido Bear Test Notification", "If life gives you melons, you're probably dyslexic.", DateTime.Now.AddMinutes(1));
+                GameManager.Instance.notifications.notificationSender.SendNotification("Bushido Bear Test Notification", "If life gives you melons, you're probably dyslexic.", DateTime.Now.AddMinutes(1));
 		    });
 
 			CheatButton (ref buttonRect, "Force exception", delegate {
@@ -238,23 +238,23 @@ public class CheatMenu : MonoBehaviour
             }
 
 			// Match-related buttons appear only during a match that has the needed objects.
-			if (SingletonBehaviour<Match>.HasInstance && SingletonBehaviour<Match>.Instance.player != null)
-				CheatButton (ref buttonRect, SingletonBehaviour<Match>.Instance.player.invincible ? "Not Invincible" : "Invincible", delegate 
+			if (Match.HasInstance && Match.Instance.player != null)
+				CheatButton (ref buttonRect, Match.Instance.player.invincible ? "Not Invincible" : "Invincible", delegate 
 				{
-					SingletonBehaviour<Match>.Instance.player.invincible = !SingletonBehaviour<Match>.Instance.player.invincible;
+					Match.Instance.player.invincible = !Match.Instance.player.invincible;
 					menuOn = false;
 				});
 
-			if ( SingletonBehaviour<Match>.HasInstance && SingletonBehaviour<Match>.Instance.stageManager != null && SingletonBehaviour<Match>.Instance.stageManager.hordeManager != null ) {
+			if ( Match.HasInstance && Match.Instance.stageManager != null && Match.Instance.stageManager.hordeManager != null ) {
 				CheatButton (ref buttonRect, "Skip horde", delegate {
-					SingletonBehaviour<Match>.Instance.stageManager.hordeManager.Skip ();
+					Match.Instance.stageManager.hordeManager.Skip ();
 					menuOn = true;
 				});
 			}
-			if ( SingletonBehaviour<Match>.HasInstance && SingletonBehaviour<Match>.Instance.arena != null )
+			if ( Match.HasInstance && Match.Instance.arena != null )
 			{
 				CheatButton (ref buttonRect, "Regen arena", delegate {
-					SingletonBehaviour<Match>.Instance.arena.GenerateDecorations ();
+					Match.Instance.arena.GenerateDecorations ();
 				});
 			}
 		}

@@ -20,11 +20,11 @@ public class CustomizeItemData
 		if (!type.IsPartOfEnum<CustomizeItemCategory>())
 			throw new Exception("invalid type: "+type);
 
-		if (!SingletonBehaviour<GameResources>.Instance.HasPrefab(iconPrefab))
+		if (!GameResources.Instance.HasPrefab(iconPrefab))
 			throw new Exception("invalid iconPrefab: "+iconPrefab);
 
 		// An empty sword itemPrefab keeps the character's own sword.
-		if (!(itemPrefab == string.Empty && type == CustomizeItemCategory.sword.ToString()) && !SingletonBehaviour<GameResources>.Instance.HasPrefab(itemPrefab))
+		if (!(itemPrefab == string.Empty && type == CustomizeItemCategory.sword.ToString()) && !GameResources.Instance.HasPrefab(itemPrefab))
 			throw new Exception("invalid itemPrefab: "+itemPrefab);
 
         if (canBeEarnedAt != null)

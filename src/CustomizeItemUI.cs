@@ -24,7 +24,7 @@ public class CustomizeItemUI : MonoBehaviour
 
 		fullAreaButton.onClick.AddListener(OnFullAreaButtonClick);
 
-		GameObject iconPrefab = SingletonBehaviour<GameResources>.Instance.CreateInstanceByName(data.iconPrefab);
+		GameObject iconPrefab = GameResources.Instance.CreateInstanceByName(data.iconPrefab);
 		iconPrefab.transform.SetParent(imageContainer.transform, false);
 
 		animator = iconPrefab.GetComponent<Animator>();

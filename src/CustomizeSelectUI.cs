@@ -18,7 +18,7 @@ public class CustomizeSelectUI : MonoBehaviour
 	{
 		// Padding at both ends lets the end items be centered; it is not in allCustomizeItemsUI,
 		// so indices match.
-		SingletonBehaviour<UIManager>.Instance.InstantiateAsChildOf("Prefabs/UI/ItemSelectPaddingUI", itemsContainer.transform);
+		UIManager.Instance.InstantiateAsChildOf("Prefabs/UI/ItemSelectPaddingUI", itemsContainer.transform);
 
 		int forceItemSelect = 0;
 		foreach (var item in ConfigData.Instance.data.customization)
@@ -37,7 +37,7 @@ public class CustomizeSelectUI : MonoBehaviour
 				}
 			}
 
-			CustomizeItemUI customizeItemUI = SingletonBehaviour<UIManager>.Instance.InstantiateAsChildOf("Prefabs/UI/CustomizeItemUI", itemsContainer.transform).
+			CustomizeItemUI customizeItemUI = UIManager.Instance.InstantiateAsChildOf("Prefabs/UI/CustomizeItemUI", itemsContainer.transform).
 				GetComponent<CustomizeItemUI>();
 			customizeItemUI.Init(item.Key, item.Value);
 			customizeItemUI.OnItemClick += OnItemClick;
@@ -50,7 +50,7 @@ public class CustomizeSelectUI : MonoBehaviour
 			}
 		}
 
-		SingletonBehaviour<UIManager>.Instance.InstantiateAsChildOf("Prefabs/UI/ItemSelectPaddingUI", itemsContainer.transform);
+		UIManager.Instance.InstantiateAsChildOf("Prefabs/UI/ItemSelectPaddingUI", itemsContainer.transform);
 		carouselScroll.OnHighlightChanged += OnHighlightChanged;
 		carouselScroll.OnSelectionChanged += OnSelectionChanged;
 
@@ -96,7 +96,7 @@ public class CustomizeSelectUI : MonoBehaviour
 		if (OnItemChanged != null)
 			OnItemChanged(allCustomizeItemsUI[newItem].itemName);
 
-		SingletonBehaviour<AudioManager>.Instance.PlaySound(SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxDojoBearSwitch));
+		AudioManager.Instance.PlaySound(GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxDojoBearSwitch));
 	}
 
 	void OnItemClick(CustomizeItemUI customizeItemUI)

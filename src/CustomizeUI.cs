@@ -17,7 +17,7 @@ public class CustomizeUI : SingletonBehaviour<CustomizeUI>
 
 	public static void InstantiateScreen()
 	{
-		GameObject uiManagerGo = SingletonBehaviour<UIManager>.Instance.InstantiateOnScreensContainer("Prefabs/UI/CustomizeUI");
+		GameObject uiManagerGo = UIManager.Instance.InstantiateOnScreensContainer("Prefabs/UI/CustomizeUI");
 		CustomizeUI customizeUI = uiManagerGo.GetComponent<CustomizeUI>();
 	}
 
@@ -33,12 +33,12 @@ public class CustomizeUI : SingletonBehaviour<CustomizeUI>
 
 		homeButton.onClick.AddListener(HomeButtonClicked);
 		// Back/cancel input takes the same path as the home button.
-		SingletonBehaviour<InputManager>.Instance.PushCancelAction(HomeButtonClicked, this);
+		InputManager.Instance.PushCancelAction(HomeButtonClicked, this);
 
-		characterSelectUI = SingletonBehaviour<UIManager>.Instance.InstantiateAsChildOf("Prefabs/UI/CharacterSelectUI", characterSelectContainer.transform).GetComponent<CharacterSelectUI>();
+		characterSelectUI = UIManager.Instance.InstantiateAsChildOf("Prefabs/UI/CharacterSelectUI", characterSelectContainer.transform).GetComponent<CharacterSelectUI>();
 		characterSelectUI.OnCharacterChanged += OnCharacterChanged;
 
-		customizeSelectUI = SingletonBehaviour<UIManager>.Instance.InstantiateAsChildOf("Prefabs/UI/CustomizeSelectUI", itemSelectContainer.transform).GetComponent<CustomizeSelectUI>();
+		customizeSelectUI = UIManager.Instance.InstantiateAsChildOf("Prefabs/UI/CustomizeSelectUI", itemSelectContainer.transform).GetComponent<CustomizeSelectUI>();
 		customizeSelectUI.OnItemChanged += OnItemChanged;
 
 		AddItemCategoryButtons();
@@ -50,7 +50,7 @@ public class CustomizeUI : SingletonBehaviour<CustomizeUI>
 		var enumValues = System.Enum.GetValues(typeof(CustomizeItemCategory));
 		foreach (CustomizeItemCategory type in enumValues)
 		{
-			ItemCategoryButtonUI itemCategoryButtonUI = SingletonBehaviour<UIManager>.Instance.InstantiateAsChildOf("Prefabs/UI/ItemCategoryButtonUI", categorySelectContainer.transform).
+			ItemCategoryButtonUI itemCategoryButtonUI = UIManager.Instance.InstantiateAsChildOf("Prefabs/UI/ItemCategoryButtonUI", categorySelectContainer.transform).
 				GetComponent<ItemCategoryButtonUI>();
 			itemCategoryButtonUI.Init(type, (x) =>
 			{
@@ -91,14 +91,14 @@ public class CustomizeUI : SingletonBehaviour<CustomizeUI>
 	void HomeButtonClicked()
 	{
 		// The cancel action is removed before the fade so a second press cannot start it again.
-		SingletonBehaviour<InputManager>.Instance.RemoveCancelAction(HomeButtonClicked);
+		InputManager.Instance.RemoveCancelAction(HomeButtonClicked);
 
-		SingletonBehaviour<ScreenTransitions>.Instance.FadeIn(ScreenTransitions.ScreenTransitionType.fade, () =>
+		ScreenTransitions.Instance.FadeIn(ScreenTransitions.ScreenTransitionType.fade, () =>
 		{
 			// The screen is swapped while the fade covers it, then the fade is lifted.
 			Destroy(gameObject);
 			MainMenuUI.InstantiateScreen();
-			SingletonBehaviour<ScreenTransitions>.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
+			ScreenTransitions.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
 		});
 	}
 

@@ -17,7 +17,7 @@ public class DefaultPopup : MonoBehaviour
 
 	void Awake()
 	{
-		SingletonBehaviour<InputManager>.Instance.ignoreCallbacks++;
+		InputManager.Instance.ignoreCallbacks++;
 
 		buttonContinue.onClick.AddListener(OnButtonContinueClicked);
 		// The continue button stays hidden until SetButtonMessageText is called.
@@ -33,7 +33,7 @@ public class DefaultPopup : MonoBehaviour
 
 	public void SetImage(GameResourceName prefabName)
 	{
-		GameObject go = SingletonBehaviour<GameResources>.Instance.CreateInstance(prefabName);
+		GameObject go = GameResources.Instance.CreateInstance(prefabName);
 		go.transform.SetParent(imageContainer.transform);
 		go.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
 		go.transform.localScale = Vector3.one;
@@ -75,8 +75,8 @@ public class DefaultPopup : MonoBehaviour
 	void OnDestroy()
 	{
 		// During shutdown InputManager may already be gone.
-		if (SingletonBehaviour<InputManager>.HasInstance)
-			SingletonBehaviour<InputManager>.Instance.ignoreCallbacks--;
+		if (InputManager.HasInstance)
+			InputManager.Instance.ignoreCallbacks--;
 	}
 
 	void OnButtonContinueClicked()

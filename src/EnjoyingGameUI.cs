@@ -13,7 +13,7 @@ public class EnjoyingGameUI : SingletonBehaviour<EnjoyingGameUI>
 	{
 		GameObject go = new GameObject();
 		EnjoyingGameUI endOfBattleUI = go.AddComponent<EnjoyingGameUI>();
-		endOfBattleUI.transform.SetParent(SingletonBehaviour<UIManager>.Instance.screensContainer.transform, false);
+		endOfBattleUI.transform.SetParent(UIManager.Instance.screensContainer.transform, false);
 	}
 
 
@@ -25,7 +25,7 @@ public class EnjoyingGameUI : SingletonBehaviour<EnjoyingGameUI>
 		MetaGame.Instance.NumEnjoyingGamePopups++;
 		MetaGame.Instance.LatestEnjoyingGamePopup = MetaGame.Instance.numGamesCompleted;
 
-		multipleChoiceUI = SingletonBehaviour<UIManager>.Instance.InstantiateOnScreensContainer("Prefabs/UI/MultipleChoiceUI").GetComponent<MultipleChoiceUI>();
+		multipleChoiceUI = UIManager.Instance.InstantiateOnScreensContainer("Prefabs/UI/MultipleChoiceUI").GetComponent<MultipleChoiceUI>();
 		multipleChoiceUI.Init(
 			Translator.Instance.Translate(Translator.TranslatorKeys.EnjoyingGameDescription),
 			Translator.Instance.Translate(Translator.TranslatorKeys.EnjoyingGameYes),
@@ -36,7 +36,7 @@ public class EnjoyingGameUI : SingletonBehaviour<EnjoyingGameUI>
 
 	void EnjoyingGameYes()
 	{
-		SingletonBehaviour<ScreenTransitions>.Instance.FadeIn(ScreenTransitions.ScreenTransitionType.fade, () =>
+		ScreenTransitions.Instance.FadeIn(ScreenTransitions.ScreenTransitionType.fade, () =>
 		{
 			// The same MultipleChoiceUI is reused, re-initialised while the fade hides it.
 			multipleChoiceUI.Init(
@@ -50,13 +50,13 @@ public class EnjoyingGameUI : SingletonBehaviour<EnjoyingGameUI>
 					RateGame(false); 
 				});
 
-			SingletonBehaviour<ScreenTransitions>.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
+			ScreenTransitions.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
 		});
 	}
 
 	void EnjoyingGameNo()
 	{
-		SingletonBehaviour<ScreenTransitions>.Instance.FadeIn(ScreenTransitions.ScreenTransitionType.fade, () =>
+		ScreenTransitions.Instance.FadeIn(ScreenTransitions.ScreenTransitionType.fade, () =>
 		{
 			multipleChoiceUI.Init(
 				Translator.Instance.Translate(Translator.TranslatorKeys.SendFeedbackDescription),
@@ -69,7 +69,7 @@ public class EnjoyingGameUI : SingletonBehaviour<EnjoyingGameUI>
 					GiveFeedback(false); 
 				});
 
-			SingletonBehaviour<ScreenTransitions>.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
+			ScreenTransitions.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
 		});
 	}
 
@@ -81,14 +81,14 @@ public class EnjoyingGameUI : SingletonBehaviour<EnjoyingGameUI>
 			AppStore.Instance.OpenAppStore();
 		}
 
-		SingletonBehaviour<ScreenTransitions>.Instance.FadeIn(ScreenTransitions.ScreenTransitionType.fade, () =>
+		ScreenTransitions.Instance.FadeIn(ScreenTransitions.ScreenTransitionType.fade, () =>
 		{
 			// The menu is created before this screen and its choice UI are destroyed, all under
 			// the fade.
 			MainMenuUI.InstantiateScreen();
 			Destroy(multipleChoiceUI.gameObject);
 			Destroy(gameObject);
-			SingletonBehaviour<ScreenTransitions>.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
+			ScreenTransitions.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
 		});
 	}
 
@@ -99,21 +99,21 @@ public class EnjoyingGameUI : SingletonBehaviour<EnjoyingGameUI>
             // The body carries version and user id so the email gives context.
             string body = "\nUseful information:" +
                 "\n- Bushido Bear version: " +
-                SingletonBehaviour<GameManager>.Instance.info.Version +
+                GameManager.Instance.info.Version +
                 "\n- UserID: " +
-                SingletonBehaviour<GameManager>.Instance.info.UserID;
+                GameManager.Instance.info.UserID;
 
             Application.OpenURL("mailto:support@studio.example" +
 			"?body=" + CustomEscapeURL(body) +
 			"&subject=" + CustomEscapeURL("Feedback about Bushido Bear"));
 		}
 
-		SingletonBehaviour<ScreenTransitions>.Instance.FadeIn(ScreenTransitions.ScreenTransitionType.fade, () =>
+		ScreenTransitions.Instance.FadeIn(ScreenTransitions.ScreenTransitionType.fade, () =>
 		{
 			MainMenuUI.InstantiateScreen();
 			Destroy(multipleChoiceUI.gameObject);
 			Destroy(gameObject);
-			SingletonBehaviour<ScreenTransitions>.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
+			ScreenTransitions.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
 		});
 	}
 

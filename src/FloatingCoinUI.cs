@@ -28,7 +28,7 @@ public class FloatingCoinUI : MonoBehaviour
 			// The sound plays on the frame the coin is destroyed, not earlier.
 			Destroy(this.gameObject);
 
-			SingletonBehaviour<AudioManager>.Instance.PlaySound(SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxCoinCollect));
+			AudioManager.Instance.PlaySound(GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxCoinCollect));
 		}
 		else
 		{

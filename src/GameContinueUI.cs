@@ -25,7 +25,7 @@ public class GameContinueUI : SingletonBehaviour<GameContinueUI> {
 	public Text noAdsUpsellButtonText;
 
 	public static GameContinueUI InstantiateScreen() {
-		return SingletonBehaviour<UIManager>.Instance.InstantiateOnScreensContainer("Prefabs/UI/GameContinueUI").GetComponent<GameContinueUI>();
+		return UIManager.Instance.InstantiateOnScreensContainer("Prefabs/UI/GameContinueUI").GetComponent<GameContinueUI>();
 	}
 
 	// Returns true if this continue option will be done through an ad.
@@ -38,7 +38,7 @@ public class GameContinueUI : SingletonBehaviour<GameContinueUI> {
 		// An ad is asked for only when two or more continues exist and exactly one is left. With 3
 		// in total, the first two are free and the last needs an ad. With only 1 in total, it is
 		// always free.
-		return SingletonBehaviour<Match>.Instance.matchStats.numContinuesTotal >= 2 && SingletonBehaviour<Match>.Instance.matchStats.numContinuesLeft == 1;
+		return Match.Instance.matchStats.numContinuesTotal >= 2 && Match.Instance.matchStats.numContinuesLeft == 1;
 	}
 
 	protected override void Awake() {
@@ -59,12 +59,12 @@ public class GameContinueUI : SingletonBehaviour<GameContinueUI> {
 		// This draws numContinuesTotal + 1 icons. Icons with index above (total - left) are live
 		// and the rest are defeated. With total 3 and left 1, icons 0 to 2 are defeated and icon 3
 		// is live.
-		for (int i = 0; i <= SingletonBehaviour<Match>.Instance.matchStats.numContinuesTotal; i++) {
-			string prefabPath = i > SingletonBehaviour<Match>.Instance.matchStats.numContinuesTotal - SingletonBehaviour<Match>.Instance.matchStats.numContinuesLeft ? "Prefabs/UI/BearLive" : "Prefabs/UI/BearLiveDefeated";
-			SingletonBehaviour<UIManager>.Instance.InstantiateAsChildOf(prefabPath, LifeIconsContainer.transform);
+		for (int i = 0; i <= Match.Instance.matchStats.numContinuesTotal; i++) {
+			string prefabPath = i > Match.Instance.matchStats.numContinuesTotal - Match.Instance.matchStats.numContinuesLeft ? "Prefabs/UI/BearLive" : "Prefabs/UI/BearLiveDefeated";
+			UIManager.Instance.InstantiateAsChildOf(prefabPath, LifeIconsContainer.transform);
 		}
 
-		characterSelectUI = SingletonBehaviour<UIManager>.Instance.InstantiateAsChildOf("Prefabs/UI/CharacterSelectUI", characterSelectContainer.transform).GetComponent<CharacterSelectUI>();
+		characterSelectUI = UIManager.Instance.InstantiateAsChildOf("Prefabs/UI/CharacterSelectUI", characterSelectContainer.transform).GetComponent<CharacterSelectUI>();
 		characterSelectUI.OnCharacterChanged += OnCharacterChanged;
 	}
 
@@ -97,8 +97,8 @@ public class GameContinueUI : SingletonBehaviour<GameContinueUI> {
 				// Set before PlayAVideo so a second tap while the ad is loading or playing is
 				// ignored by CanClickButton.
 				isTryingToWatchAd = true;
-				SingletonBehaviour<AdsManager>.Instance.OnAdFinished += OnAdFinished;
-				if (!SingletonBehaviour<AdsManager>.Instance.PlayAVideo("GameContinue", KeepStateTypes.gameContinue)) {
+				AdsManager.Instance.OnAdFinished += OnAdFinished;
+				if (!AdsManager.Instance.PlayAVideo("GameContinue", KeepStateTypes.gameContinue)) {
 					// If the ad could not start, this goes through the same failure path, so the
 					// handler is unsubscribed and the flag is cleared.
 					OnAdFinished(false, String.Empty, String.Empty);
@@ -126,7 +126,7 @@ public class GameContinueUI : SingletonBehaviour<GameContinueUI> {
 	
 	private void OnAdFinished(bool success, string adProvider, string location) {
 		// Unsubscribed on every outcome so a later ad from elsewhere does not reach this screen.
-		SingletonBehaviour<AdsManager>.Instance.OnAdFinished -= OnAdFinished;
+		AdsManager.Instance.OnAdFinished -= OnAdFinished;
 		if (success) {
 			ContinueGame ();
 		} else {

@@ -46,7 +46,7 @@ public class GameEndStatsUI : SingletonBehaviour<GameEndStatsUI> {
 	public RectTransform floatingTotalEnd;
 	
 	public static void InstantiateScreen() {
-		SingletonBehaviour<UIManager>.Instance.InstantiateOnScreensContainer("Prefabs/UI/GameEndStatsUI");
+		UIManager.Instance.InstantiateOnScreensContainer("Prefabs/UI/GameEndStatsUI");
 	}
 
 	private MatchStats matchStats;
@@ -57,7 +57,7 @@ public class GameEndStatsUI : SingletonBehaviour<GameEndStatsUI> {
 	protected override void Awake() {
 		base.Awake();
 
-		matchStats = SingletonBehaviour<Match>.Instance.matchStats;
+		matchStats = Match.Instance.matchStats;
 
 		// The upgrades tutorial is checked first, and the else makes at most one tutorial trigger
 		// per match. Each one sets a done flag, so it can only trigger once.
@@ -83,7 +83,7 @@ public class GameEndStatsUI : SingletonBehaviour<GameEndStatsUI> {
 	private void ShowGameOver() {
 		
 		homeButton.onClick.AddListener(HomeButtonClicked);
-		SingletonBehaviour<InputManager>.Instance.PushCancelAction(HomeButtonClicked, this);
+		InputManager.Instance.PushCancelAction(HomeButtonClicked, this);
 		continueButton.onClick.AddListener(ContinueButtonClicked);
 
 		tryAgainText.text = Translator.Instance.Translate(Translator.TranslatorKeys.GameEndTryAgain);
@@ -210,7 +210,7 @@ public class GameEndStatsUI : SingletonBehaviour<GameEndStatsUI> {
 				latestCoins = currentCoins;
 
 				// spawn floating coin from floatingCoinsStart to floatingCoinsEnd
-				GameObject floatingGameObject = SingletonBehaviour<UIManager>.Instance.InstantiateAsChildOf("Prefabs/UI/FloatingCoinUI", floatingCoinsEnd.transform.parent);
+				GameObject floatingGameObject = UIManager.Instance.InstantiateAsChildOf("Prefabs/UI/FloatingCoinUI", floatingCoinsEnd.transform.parent);
 				FloatingCoinUI floatingCoinUI = floatingGameObject.GetComponent<FloatingCoinUI>();
 
 				Vector2 startPos = new Vector2(floatingCoinsStart.transform.position.x + UnityEngine.Random.Range(-floatingCoinsStart.rect.width/2, floatingCoinsStart.rect.width/2), floatingCoinsStart.transform.position.y + UnityEngine.Random.Range(-floatingCoinsStart.rect.height/2, floatingCoinsStart.rect.height/2));
@@ -400,14 +400,14 @@ public class GameEndStatsUI : SingletonBehaviour<GameEndStatsUI> {
 	}
 	
 	protected override void OnDestroy() {
-		SingletonBehaviour<InputManager>.Instance.RemoveCancelAction(HomeButtonClicked);
+		InputManager.Instance.RemoveCancelAction(HomeButtonClicked);
 		base.OnDestroy();
 	}
 
 	//if the notification confirmation check has not been resolved yet, wait for confirmation result, then continue
 	private IEnumerator ShowNotificationConfirmationThenContinue(bool backToHome) {
 		NotificationService notificationService =
-			          SingletonBehaviour<GameManager>.Instance.notifications.notificationSender;
+			          GameManager.Instance.notifications.notificationSender;
 		// Waits two frames so the unblocked check can begin. Then it waits until no popup is shown
 		// and no answer is pending, and re-runs the same click handler, which checks the condition
 		// again.
@@ -430,7 +430,7 @@ public class GameEndStatsUI : SingletonBehaviour<GameEndStatsUI> {
 	
 	private void DisableButtons() {
 		areButtonsEnabled = false;
-		SingletonBehaviour<InputManager>.Instance.RemoveCancelAction(HomeButtonClicked);
+		InputManager.Instance.RemoveCancelAction(HomeButtonClicked);
 		homeButton.interactable = false;
 		homeButton.onClick.RemoveAllListeners();
 		continueButton.interactable = false;
@@ -440,7 +440,7 @@ public class GameEndStatsUI : SingletonBehaviour<GameEndStatsUI> {
 	private void HomeButtonProcess() {
 		// The next screen is built and this one destroyed while the screen is fully faded in, then
 		// the fade-out starts.
-		SingletonBehaviour<ScreenTransitions>.Instance.FadeIn(ScreenTransitions.ScreenTransitionType.fade, () => {
+		ScreenTransitions.Instance.FadeIn(ScreenTransitions.ScreenTransitionType.fade, () => {
 			if (MetaGame.Instance.ShowEnjoyingTheGame()) {
 				EnjoyingGameUI.InstantiateScreen();
 			} else {
@@ -448,7 +448,7 @@ public class GameEndStatsUI : SingletonBehaviour<GameEndStatsUI> {
 			}
 			
 			Destroy(gameObject);
-			SingletonBehaviour<ScreenTransitions>.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade);
+			ScreenTransitions.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade);
 		}, 0.15f);
 	}
 
@@ -458,7 +458,7 @@ public class GameEndStatsUI : SingletonBehaviour<GameEndStatsUI> {
 		}
 
 		NotificationService notificationService =
-			SingletonBehaviour<GameManager>.Instance.notifications.notificationSender;
+			GameManager.Instance.notifications.notificationSender;
 
 		// The wait applies only after the no-quests screen has been seen at least twice, and only
 		// while a confirmation is pending without its popup yet on screen.
@@ -477,7 +477,7 @@ public class GameEndStatsUI : SingletonBehaviour<GameEndStatsUI> {
 		}
 
 		NotificationService notificationService =
-			SingletonBehaviour<GameManager>.Instance.notifications.notificationSender;
+			GameManager.Instance.notifications.notificationSender;
 
 		if (PlayerPrefs.GetInt("timesSeenNoQuests", 0) >= 2 && notificationService.IsWaitingForConfirmation && !notificationService.IsShowingConfirmationPopup) { //if the notification confirmation check has not been resolved yet
 			StartCoroutine(ShowNotificationConfirmationThenContinue(false));
@@ -498,7 +498,7 @@ public class GameEndStatsUI : SingletonBehaviour<GameEndStatsUI> {
 		} else {
 			DisableButtons();
 
-			SingletonBehaviour<ScreenTransitions>.Instance.FadeIn(ScreenTransitions.ScreenTransitionType.fade, () => {
+			ScreenTransitions.Instance.FadeIn(ScreenTransitions.ScreenTransitionType.fade, () => {
 				Match.InstantiateNewMatch(StageManager.StageGroup.autoselectFromLatestSelected, true);
 				Destroy(gameObject);
 			}, 0.15f);
@@ -530,19 +530,19 @@ public class GameEndStatsUI : SingletonBehaviour<GameEndStatsUI> {
 		}
 
 		isTryingToWatchAd = true;
-		SingletonBehaviour<AdsManager>.Instance.OnAdFinished += OnAdFinished;
-		if (!SingletonBehaviour<AdsManager>.Instance.PlayAVideo("FreeShrine", KeepStateTypes.freeShrine)) {
+		AdsManager.Instance.OnAdFinished += OnAdFinished;
+		if (!AdsManager.Instance.PlayAVideo("FreeShrine", KeepStateTypes.freeShrine)) {
 			OnAdFinished(false, String.Empty, String.Empty);
 		}
 	}
 
 	private void OnAdFinished(bool success, string adProvider, string location) {
-		SingletonBehaviour<AdsManager>.Instance.OnAdFinished -= OnAdFinished;
+		AdsManager.Instance.OnAdFinished -= OnAdFinished;
 		if (success) {
 			// A successful ad leaves this screen for the free shrine donation.
 			Destroy(gameObject);
 			ShrineUI.InstantiateScreen(false);
-			SingletonBehaviour<ScreenTransitions>.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade);
+			ScreenTransitions.Instance.FadeOut(ScreenTransitions.ScreenTransitionType.fade);
 		} else {
 			isTryingToWatchAd = false;
 		}

@@ -198,7 +198,7 @@ public class InternetConnectionMonitor : SingletonBehaviour<InternetConnectionMo
 							DateTime.TryParse(netRequest.responseHeaders["DATE"], out parsedServerTime)
 						) {
 							LastServerTime = parsedServerTime;
-							TimeSpan diff = DateTime.Now - SingletonBehaviour<InternetConnectionMonitor>.Instance.LastServerTime;
+							TimeSpan diff = DateTime.Now - InternetConnectionMonitor.Instance.LastServerTime;
 							float hoursDif = (float)diff.TotalHours;
 							// A time more than 26 hours away from the device clock is still stored
 							// and broadcast, but the next ping moves to another URL.

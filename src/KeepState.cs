@@ -95,8 +95,8 @@ public abstract class KeepStateBase {
 class KeepStateReplaceQuest : KeepStateBase {
 	public override void save() {
 		dataModel first = new dataModel();
-		first.questToReplace = SingletonBehaviour<Quests>.Instance.questIndexWeAreTryingToReplace;
-		first.location = SingletonBehaviour<Quests>.Instance.locationFromWhereWeAreTryingToReplaceQuest;
+		first.questToReplace = Quests.Instance.questIndexWeAreTryingToReplace;
+		first.location = Quests.Instance.locationFromWhereWeAreTryingToReplaceQuest;
 		data.data = JsonMapper.ToJson(first);
 	}
 	public override void restore() {
@@ -106,9 +106,9 @@ class KeepStateReplaceQuest : KeepStateBase {
 		// replacement.
 		MainMenuUI.InstantiateScreen();
 		QuestMenuUI.InstantiateScreen(false);
-		SingletonBehaviour<Quests>.Instance.ReplaceQuestWithRandomQuest(modelResult.questToReplace, modelResult.location);
-		if(SingletonBehaviour<QuestMenuUI>.HasInstance) {
-			SingletonBehaviour<QuestMenuUI>.Instance.UpdateCurrentQuestsList();
+		Quests.Instance.ReplaceQuestWithRandomQuest(modelResult.questToReplace, modelResult.location);
+		if(QuestMenuUI.HasInstance) {
+			QuestMenuUI.Instance.UpdateCurrentQuestsList();
 		}
 	}
 
@@ -134,8 +134,8 @@ class KeepStateGameContinue : KeepStateBase {
 	public override void save() {
 
 		GameContinuePersistenceData dataToSave = new GameContinuePersistenceData();
-		dataToSave.matchStatsPersistenceData = SingletonBehaviour<Match>.Instance.matchStats.GetPersistenceData();
-		dataToSave.hordePersistenceData = SingletonBehaviour<Match>.Instance.stageManager.hordeManager.GetPersistenceData();
+		dataToSave.matchStatsPersistenceData = Match.Instance.matchStats.GetPersistenceData();
+		dataToSave.hordePersistenceData = Match.Instance.stageManager.hordeManager.GetPersistenceData();
 
 		data.data = JsonMapper.ToJson(dataToSave);
 	}

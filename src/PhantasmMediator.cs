@@ -157,22 +157,22 @@ public class PhantasmMediator : MonoBehaviour
 		MetaGame.Instance.OnItemUnlocked += OnItemUnlocked;
 		
 		// open a screen
-		SingletonBehaviour<UIManager>.Instance.OnScreenInstantiated += OnEnteredScreen;
+		UIManager.Instance.OnScreenInstantiated += OnEnteredScreen;
 	
 		// quit game (pause menu)
 		GamePauseUI.OnGameQuit += OnGameQuit;
 
 		// ad events
-		SingletonBehaviour<AdsManager>.Instance.OnAdStarted += OnAdStarted;
-		SingletonBehaviour<AdsManager>.Instance.OnAdFinished += OnAdFinished;
-		SingletonBehaviour<AdsManager>.Instance.OnAdFail += OnAdFail;
+		AdsManager.Instance.OnAdStarted += OnAdStarted;
+		AdsManager.Instance.OnAdFinished += OnAdFinished;
+		AdsManager.Instance.OnAdFail += OnAdFail;
 
 	
 		// wave has finished, either killed all the enemies or time ran out
 		HordeManager.OnHordeDestroyedOrHordeTimeCompleted += OnWaveEnd;
 
 		// IAP shit
-		var soomlaMediator = SingletonBehaviour<SoomlaMediator>.Instance;
+		var soomlaMediator = SoomlaMediator.Instance;
 		soomlaMediator.StoreError += OnStoreError;
 		soomlaMediator.PurchaseSuccessful += OnPurchaseSuccessful;
 		soomlaMediator.VerificationStarted += OnVerificationStarted;
@@ -270,8 +270,8 @@ public class PhantasmMediator : MonoBehaviour
 		}
 	
 		// open a screen
-		if (SingletonBehaviour<UIManager>.HasInstance) {
-			SingletonBehaviour<UIManager>.Instance.OnScreenInstantiated -= OnEnteredScreen;
+		if (UIManager.HasInstance) {
+			UIManager.Instance.OnScreenInstantiated -= OnEnteredScreen;
 		}
 
 		// quit game (pause menu)
@@ -280,11 +280,11 @@ public class PhantasmMediator : MonoBehaviour
 		Phantasm.HeartbeatParamsGenerator -= GenerateHeartbeatParameters;
 
 		// ad events
-		if( SingletonBehaviour<AdsManager>.HasInstance )
+		if( AdsManager.HasInstance )
 		{
-			SingletonBehaviour<AdsManager>.Instance.OnAdStarted -= OnAdStarted;
-			SingletonBehaviour<AdsManager>.Instance.OnAdFinished -= OnAdFinished;
-			SingletonBehaviour<AdsManager>.Instance.OnAdFail -= OnAdFail;
+			AdsManager.Instance.OnAdStarted -= OnAdStarted;
+			AdsManager.Instance.OnAdFinished -= OnAdFinished;
+			AdsManager.Instance.OnAdFail -= OnAdFail;
 		}
 
 	
@@ -293,9 +293,9 @@ public class PhantasmMediator : MonoBehaviour
 
 		//************************** soomla ************************
 
-		if( SingletonBehaviour<SoomlaMediator>.HasInstance )
+		if( SoomlaMediator.HasInstance )
 		{
-			var soomlaMediator = SingletonBehaviour<SoomlaMediator>.Instance;
+			var soomlaMediator = SoomlaMediator.Instance;
 			soomlaMediator.StoreError -= OnStoreError;
 			soomlaMediator.PurchaseSuccessful -= OnPurchaseSuccessful;
 			soomlaMediator.VerificationStarted -= OnVerificationStarted;

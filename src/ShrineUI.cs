@@ -327,7 +327,7 @@ public class ShrineUI : SingletonBehaviour<ShrineUI>
 				}
 
 				animator.SetTrigger("donate");
-				SingletonBehaviour<AudioManager>.Instance.PlaySound(SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxShrineDonate), 1, 1, 0, false, true);
+				AudioManager.Instance.PlaySound(GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxShrineDonate), 1, 1, 0, false, true);
 			}
 			else
 			{
@@ -338,8 +338,8 @@ public class ShrineUI : SingletonBehaviour<ShrineUI>
 			// Must stay paired with the decrement in DonateAnimationDone, which the animator calls
 			// when the donate or gift animation ends.
 			InputManager.Instance.ignoreCallbacks++;               // Substracting one in DonateAnimationDone
-			SingletonBehaviour<AudioManager>.Instance.PlaySound(SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxShrineWarmUp), 1, 1, 0.6f, false, true);
-			SingletonBehaviour<AudioManager>.Instance.PlaySound(SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxShrineCollect), 1, 1, 2f, false, true);
+			AudioManager.Instance.PlaySound(GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxShrineWarmUp), 1, 1, 0.6f, false, true);
+			AudioManager.Instance.PlaySound(GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxShrineCollect), 1, 1, 2f, false, true);
 		}
 		else if (forceDefaultRewards)
 		{

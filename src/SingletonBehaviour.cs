@@ -11,12 +11,12 @@ public class SingletonBehaviour<T> : MonoBehaviour where T : SingletonBehaviour<
 	{
 		get
 		{
-			if (SingletonBehaviour<T>.s_instance == null)
+			if (s_instance == null)
 			{
 				// Only logs the missing instance; the getter still returns null.
-				SingletonBehaviour<T>.LogErrorAndQuit("expected instance of " + typeof(T));
+				LogErrorAndQuit("expected instance of " + typeof(T));
 			}
-			return SingletonBehaviour<T>.s_instance;
+			return s_instance;
 		}
 	}
 
@@ -24,30 +24,30 @@ public class SingletonBehaviour<T> : MonoBehaviour where T : SingletonBehaviour<
 	{
 		get
 		{
-			return SingletonBehaviour<T>.s_instance != null;
+			return s_instance != null;
 		}
 	}
 
 	protected virtual void Awake()
 	{
 		// A second instance logs but then replaces the first as the stored instance.
-		if (SingletonBehaviour<T>.s_instance != null)
+		if (s_instance != null)
 		{
-			SingletonBehaviour<T>.LogErrorAndQuit("expected no other " + typeof(T) + " around, but found " + SingletonBehaviour<T>.s_instance);
+			LogErrorAndQuit("expected no other " + typeof(T) + " around, but found " + s_instance);
 		}
-		SingletonBehaviour<T>.s_instance = (T)this;
+		s_instance = (T)this;
 	}
 
 	protected virtual void OnDestroy()
 	{
 		// The slot is cleared only when it holds this instance, so a live one that took over stays.
-		if (SingletonBehaviour<T>.s_instance != this)
+		if (s_instance != this)
 		{
-			SingletonBehaviour<T>.LogErrorAndQuit("expected " + base.gameObject + " to be only T on destroy, but also found" + SingletonBehaviour<T>.s_instance);
+			LogErrorAndQuit("expected " + gameObject + " to be only T on destroy, but also found" + s_instance);
 		}
 		else
 		{
-			SingletonBehaviour<T>.s_instance = (T)((object)null);
+			s_instance = null;
 		}
 	}
 

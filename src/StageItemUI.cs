@@ -36,7 +36,7 @@ public class StageItemUI : MonoBehaviour
 		quote.text      = Translator.Instance.TranslateDictionaryElement(Translator.TranslatorDictionaryKeys.StageQuote, stageName);
 		this.stageName = stageName;
 
-		GameObject icon = SingletonBehaviour<GameResources>.Instance.CreateInstanceByName(data.iconPrefab);
+		GameObject icon = GameResources.Instance.CreateInstanceByName(data.iconPrefab);
 		icon.transform.SetParent(imageContainer.transform, false);
 		animator = icon.GetComponent<Animator>();
 

@@ -121,7 +121,7 @@ public class StageSelectUI : MonoBehaviour
 			OnItemChanged(allStageItemsUI[newItem].stageName);
 		}
 
-		SingletonBehaviour<AudioManager>.Instance.PlaySound(SingletonBehaviour<GameResources>.Instance.GetAudioClip(GameResourceAudioName.sfxDojoBearSwitch), 1, 1, 0, false, true);
+		AudioManager.Instance.PlaySound(GameResources.Instance.GetAudioClip(GameResourceAudioName.sfxDojoBearSwitch), 1, 1, 0, false, true);
 	}
 
 	private void OnItemClick(StageItemUI stageItemUI)
