@@ -41,8 +41,7 @@ public class BuildInfo
         get
         {
             // Empty on every platform other than iOS and Android.
-            var result = Application.platform == RuntimePlatform.IPhonePlayer ? ".i" : Application.platform == RuntimePlatform.Android ? ".g" : string.Empty;
-            return result;
+            return Application.platform == RuntimePlatform.IPhonePlayer ? ".i" : Application.platform == RuntimePlatform.Android ? ".g" : string.Empty;
         }
     }
 }

@@ -27,10 +27,10 @@ public class CarouselScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
 			selectedItemBeforeBeginDrag = item;
 		}
 	}
-	public void CenterCarouselOnItem(int num, bool instantMove = false) {
+	public void CenterCarouselOnItem(int item, bool instantMove = false) {
 		// Maps an item to a normalized scroll position, e.g. item 2 of 5 gives 0.5; a single item
 		// stays at 0.
-		desiredPos = numItems > 1 ? (float)num / (numItems-1) : 0;
+		desiredPos = numItems > 1 ? (float)item / (numItems-1) : 0;
 
 		if (instantMove) scrollRect.horizontalNormalizedPosition = desiredPos;
 	}

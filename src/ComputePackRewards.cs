@@ -7,7 +7,7 @@ using UnityEngine;
 public class ComputePackRewardsParameters
 {
 	public int minAmountOfLockedCharacters = 1;
-	public int totalTokensToGive = 35;
+	public int totalTokensToGive = ComputePackRewards.SMALL_PACK_TOKENS;
 	public float minPercentageOfBearTokens = 50;
 	public float maxPercentageOfBearTokens = 69;
 	public int minCharacterEnvelopes = 5;

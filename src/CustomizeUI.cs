@@ -17,8 +17,7 @@ public class CustomizeUI : SingletonBehaviour<CustomizeUI>
 
 	public static void InstantiateScreen()
 	{
-		GameObject uiManagerGo = UIManager.Instance.InstantiateOnScreensContainer("Prefabs/UI/CustomizeUI");
-		CustomizeUI customizeUI = uiManagerGo.GetComponent<CustomizeUI>();
+		UIManager.Instance.InstantiateOnScreensContainer("Prefabs/UI/CustomizeUI");
 	}
 
 	public void RefreshUI()

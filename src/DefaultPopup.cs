@@ -35,7 +35,7 @@ public class DefaultPopup : MonoBehaviour
 	{
 		GameObject go = GameResources.Instance.CreateInstance(prefabName);
 		go.transform.SetParent(imageContainer.transform);
-		go.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
+		go.transform.localPosition = Vector3.zero;
 		go.transform.localScale = Vector3.one;
 		go.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 	}

@@ -12,8 +12,8 @@ public class EnjoyingGameUI : SingletonBehaviour<EnjoyingGameUI>
 	public static void InstantiateScreen()
 	{
 		GameObject go = new GameObject();
-		EnjoyingGameUI endOfBattleUI = go.AddComponent<EnjoyingGameUI>();
-		endOfBattleUI.transform.SetParent(UIManager.Instance.screensContainer.transform, false);
+		EnjoyingGameUI enjoyingGameUI = go.AddComponent<EnjoyingGameUI>();
+		enjoyingGameUI.transform.SetParent(UIManager.Instance.screensContainer.transform, false);
 	}
 
 

@@ -64,11 +64,11 @@ public class ExceptionHandler : MonoBehaviour {
     	// font size.
     	int margin = (int)(Screen.height * 0.03f);
     	
-    	GUIStyle tmp = GUI.skin.label;
+    	GUIStyle labelStyle = GUI.skin.label;
     	int fontSize;
     	GUI.skin.textArea.fontSize = fontSize = margin;
     	GUI.skin.box.fontSize 	   = fontSize;
-    	tmp.fontSize 			   = fontSize;
+    	labelStyle.fontSize 			   = fontSize;
     	GUI.skin.button.fontSize   = margin;
     	
     	Rect box = new Rect(0, 0, Screen.width, Screen.height);

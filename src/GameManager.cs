@@ -171,7 +171,7 @@ public class GameManager : SingletonBehaviour<GameManager>
 
 		Destroy(loaderObject.gameObject);
 
-		var resMon = Instantiate(resourceMonitorPrefab) as GameObject;
+		var resMon = Instantiate(resourceMonitorPrefab);
 		resMon.transform.SetParent(UIManager.Instance.highPriorityPopups.transform, false);
 
 		var replayKitObj = GameResources.Instance.CreateInstance(GameResourceName.replayKitPrefab);

@@ -156,9 +156,9 @@ public class GameResources : SingletonBehaviour<GameResources>
 		if (go == null) {
 			Debug.LogError("CreateInstanceFromFilename: missing filename or something's wrong with it: " + filename);
 			var missingGo = Resources.Load("Prefabs/MissingAsset") as GameObject;
-			return Instantiate(missingGo) as GameObject;
+			return Instantiate(missingGo);
 		}
-		return Instantiate(go) as GameObject;
+		return Instantiate(go);
 	}
 	
 	
@@ -183,7 +183,7 @@ public class GameResources : SingletonBehaviour<GameResources>
 			return null;
 		}
 		
-		return Instantiate(go) as GameObject;
+		return Instantiate(go);
 	}
 	
 	/// <summary>

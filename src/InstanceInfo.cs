@@ -106,13 +106,12 @@ public class InstanceInfo
     {
         get
         {
-            string bundlePrefix =
+            return
                 Application.platform == RuntimePlatform.IPhonePlayer
                 ? ".i"
                 : Application.platform == RuntimePlatform.Android
                 ? ".g"
                 : string.Empty;
-            return bundlePrefix;
         }
     }
 
@@ -131,9 +130,9 @@ public class InstanceInfo
     {
         Phantasm.MachineIdGenerator = GUIDUtils.GenerateMachineID;
 
-        string bundlePrefix = PlatformVersionSuffix;
+        string platformSuffix = PlatformVersionSuffix;
 
-        Version = PlatformIndependentVersion + bundlePrefix;
+        Version = PlatformIndependentVersion + platformSuffix;
         SemanticVersion = SemVersion.Parse(PlatformIndependentVersion, SemVersionStyles.Any);
 
         IsFirstInstall = string.IsNullOrEmpty(UserID);
@@ -160,7 +159,7 @@ public class InstanceInfo
         {
             Debug.Log("build manifest:\n" + buildManifestText.text);
             var manifest = JsonMapper.ToObject<BuildManifest>(buildManifestText.text);
-            BuildNumber = manifest.buildNumber.ToString() + bundlePrefix;
+            BuildNumber = manifest.buildNumber.ToString() + platformSuffix;
             BuildTime = DateTime.Parse(manifest.buildStartTime);
             CommitID = manifest.scmCommitId;
         }

@@ -122,8 +122,7 @@ public class InternetConnectionMonitor : SingletonBehaviour<InternetConnectionMo
 		for(int i = 0; i < s_suffixBuffer.Length; ++i) {
 			s_suffixBuffer[i] = s_suffixChars[rng.Next(s_suffixChars.Length)];
 		}
-		string ret = new string(s_suffixBuffer);
-		return ret;
+		return new string(s_suffixBuffer);
 	}
 
 	protected override void Awake() {

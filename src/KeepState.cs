@@ -18,15 +18,15 @@ public class KeepState {
 			if(OnRecoveringState != null) {
 				OnRecoveringState(data.type);
 			}
-			KeepStateTypes m = StringToKeepStateTypes(data.type);
-			if(m == KeepStateTypes.none) {
+			KeepStateTypes stateType = StringToKeepStateTypes(data.type);
+			if(stateType == KeepStateTypes.none) {
 				// The name is reported through OnRecoveringState before this check, so listeners
 				// see unknown types too.
 				throw new Exception("unknown type: " + data.type);
 			}
-			KeepStateBase m_data = KeepState.Create(m);
-			m_data.data.data = data.data;
-			m_data.restore();
+			KeepStateBase state = KeepState.Create(stateType);
+			state.data.data = data.data;
+			state.restore();
 			// The record is cleared after success and after any failure alike, so a broken record
 			// cannot fail again on every launch.
 			MetaGame.Instance.SetKeepStateData(null);
@@ -43,34 +43,34 @@ public class KeepState {
 	/// returning null.
 	/// </summary>
 	public static KeepStateBase Create(KeepStateTypes type) {
-		KeepStateBase m = null;
+		KeepStateBase state = null;
 
 		string typeName = type.ToString();
 		if(typeName == KeepStateTypes.replaceQuest.ToString()) {
-			m = new KeepStateReplaceQuest();
+			state = new KeepStateReplaceQuest();
 		} else if(typeName == KeepStateTypes.freeShrine.ToString()) {
-			m = new KeepStateFreeShrine();
+			state = new KeepStateFreeShrine();
 		} else if(typeName == KeepStateTypes.gameContinue.ToString()) {
-			m = new KeepStateGameContinue();
+			state = new KeepStateGameContinue();
 		}
 
-		if(m != null) {
-			m.data = new KeepStateData();
-			m.data.type = typeName;
+		if(state != null) {
+			state.data = new KeepStateData();
+			state.data.type = typeName;
 		} else {
 			throw new Exception("failed to instantiate " + type.ToString());
 		}
 
-		return m;
+		return state;
 	}
 
 	/// <summary>
 	/// Exact, case-sensitive name match; null or unknown strings give none.
 	/// </summary>
 	public static KeepStateTypes StringToKeepStateTypes(string str) {
-		foreach(KeepStateTypes f in Enum.GetValues(typeof(KeepStateTypes))) {
-			if(f.ToString() == str) {
-				return f;
+		foreach(KeepStateTypes stateType in Enum.GetValues(typeof(KeepStateTypes))) {
+			if(stateType.ToString() == str) {
+				return stateType;
 			}
 		}
 		return KeepStateTypes.none;
@@ -94,10 +94,10 @@ public abstract class KeepStateBase {
 /// </summary>
 class KeepStateReplaceQuest : KeepStateBase {
 	public override void save() {
-		dataModel first = new dataModel();
-		first.questToReplace = Quests.Instance.questIndexWeAreTryingToReplace;
-		first.location = Quests.Instance.locationFromWhereWeAreTryingToReplaceQuest;
-		data.data = JsonMapper.ToJson(first);
+		dataModel dataToSave = new dataModel();
+		dataToSave.questToReplace = Quests.Instance.questIndexWeAreTryingToReplace;
+		dataToSave.location = Quests.Instance.locationFromWhereWeAreTryingToReplaceQuest;
+		data.data = JsonMapper.ToJson(dataToSave);
 	}
 	public override void restore() {
 		dataModel modelResult = JsonMapper.ToObject<dataModel>(data.data);

@@ -22,7 +22,6 @@ public class LoadingController : MonoBehaviour {
 
 		Application.backgroundLoadingPriority = ThreadPriority.High;
 		// Additive, so this loader scene stays loaded alongside level 1.
-		AsyncOperation async = Application.LoadLevelAdditiveAsync(1);
-		yield return async;
+		yield return Application.LoadLevelAdditiveAsync(1);
 	}
 }

@@ -19,8 +19,8 @@ public class Market : SingletonBehaviour<Market>, IStoreAssets {
 	/// <summary>
 	/// SingleUse goods can be bought repeatedly; the Lifetime good above is owned once.
 	/// </summary>
-	public static VirtualGood BIG_TOKEN_PACK = new SingleUseVG(BIG_TOKEN_PACK_ID, "Pack of " + "90" + " tokens", BIG_TOKEN_PACK_ID, new PurchaseWithMarket(BIG_TOKEN_PACK_ID, 9.99));
-	public static VirtualGood SMALL_TOKEN_PACK = new SingleUseVG(SMALL_TOKEN_PACK_ID, "Pack of " + "35" + " tokens", SMALL_TOKEN_PACK_ID, new PurchaseWithMarket(SMALL_TOKEN_PACK_ID, 4.99));
+	public static VirtualGood BIG_TOKEN_PACK = new SingleUseVG(BIG_TOKEN_PACK_ID, "Pack of " + ComputePackRewards.BIG_PACK_TOKENS + " tokens", BIG_TOKEN_PACK_ID, new PurchaseWithMarket(BIG_TOKEN_PACK_ID, 9.99));
+	public static VirtualGood SMALL_TOKEN_PACK = new SingleUseVG(SMALL_TOKEN_PACK_ID, "Pack of " + ComputePackRewards.SMALL_PACK_TOKENS + " tokens", SMALL_TOKEN_PACK_ID, new PurchaseWithMarket(SMALL_TOKEN_PACK_ID, 4.99));
 
 	public VirtualGood[] allVirtualGoods;
 
@@ -67,10 +67,9 @@ public class Market : SingletonBehaviour<Market>, IStoreAssets {
 	public string[] GetItemsExtraDetails(string itemID) {
 		switch(itemID) {
 			case BIG_TOKEN_PACK_ID:
-				// Keep these counts equal to the token numbers in the item names above.
-				return new string[]{(90).ToString()};
+				return new string[]{ComputePackRewards.BIG_PACK_TOKENS.ToString()};
 			case SMALL_TOKEN_PACK_ID:
-				return new string[]{(35).ToString()};
+				return new string[]{ComputePackRewards.SMALL_PACK_TOKENS.ToString()};
 		}
 		return new string[]{};
 	}

@@ -238,7 +238,7 @@ public class OptionsUI : SingletonBehaviour<OptionsUI>
 						                              	// This screen is destroyed before the fade-out
 						                              	// starts, so the main menu is already in place when
 						                              	// the screen is revealed.
-						                              	ScreenTransitions.Instance.FadeOut (ScreenTransitions.ScreenTransitionType.fade, (Action)null, 0.6f);
+						                              	ScreenTransitions.Instance.FadeOut (ScreenTransitions.ScreenTransitionType.fade, null, 0.6f);
 					                              }, 0.15f);
 		}
 	

@@ -565,13 +565,13 @@ public class PhantasmMediator : MonoBehaviour
 		
 	void TrackProcStart()
 	{
-		Dictionary<string, object> adDict = new Dictionary<string, object>();
-		adDict[ "utc_offset" ] = CalculateTimezoneOffset();
-		adDict[ "os_info" ] = SystemInfo.operatingSystem;
+		Dictionary<string, object> theParams = new Dictionary<string, object>();
+		theParams[ "utc_offset" ] = CalculateTimezoneOffset();
+		theParams[ "os_info" ] = SystemInfo.operatingSystem;
 		
-		AddDeviceIDs( adDict );
+		AddDeviceIDs( theParams );
 		
-		Phantasm.Track( "proc_starts", adDict );
+		Phantasm.Track( "proc_starts", theParams );
 	}
 	
 	void OnQuestRewardsStart()
@@ -913,13 +913,13 @@ public class PhantasmMediator : MonoBehaviour
 		// example, a device 90 seconds fast reports 0 hours and 90 seconds.
 		TimeSpan localAheadSpan = DateTime.UtcNow - TimeZoneInfo.ConvertTimeToUtc( googleTime );
 	
-		Dictionary<string, object> adDict = new Dictionary<string, object>();
-		adDict[ "event_type" ] = "client_utc_hours_ahead";
-		adDict[ "int_field" ] = (int)localAheadSpan.TotalHours;
-		Phantasm.Track( "miscellaneous_events", adDict );
-		adDict[ "event_type" ] = "client_utc_seconds_ahead";
-		adDict[ "int_field" ] = (int)localAheadSpan.TotalSeconds;
-		Phantasm.Track( "miscellaneous_events", adDict );
+		Dictionary<string, object> theParams = new Dictionary<string, object>();
+		theParams[ "event_type" ] = "client_utc_hours_ahead";
+		theParams[ "int_field" ] = (int)localAheadSpan.TotalHours;
+		Phantasm.Track( "miscellaneous_events", theParams );
+		theParams[ "event_type" ] = "client_utc_seconds_ahead";
+		theParams[ "int_field" ] = (int)localAheadSpan.TotalSeconds;
+		Phantasm.Track( "miscellaneous_events", theParams );
 	}
 	
 	void TrackEconomyTransaction( string transactionType, string transactionID, string itemName, int quantityGained, string note = null, string itemType = null, string iapTransactionID = null )

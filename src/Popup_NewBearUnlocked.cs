@@ -24,8 +24,8 @@ public class Popup_NewBearUnlocked : Popup_NewSomething
 				GameResourceName bearGameResource = GameResources.Instance.GetGameResourceEnumByName (pd.popupPrefab);
 			
 				string title = Translator.Instance.Translate (Translator.TranslatorKeys.ShrineBearUnlockedTitle);
-				string percentilMsg = Translator.Instance.Translate(Translator.TranslatorKeys.NewBearUnlockedShare, bearName);
-				Setup(title, bearName, bearDescription, bearGameResource, null, percentilMsg);
+				string shareText = Translator.Instance.Translate(Translator.TranslatorKeys.NewBearUnlockedShare, bearName);
+				Setup(title, bearName, bearDescription, bearGameResource, null, shareText);
 				
 		}
 }

@@ -14,7 +14,7 @@ public class SingletonBehaviour<T> : MonoBehaviour where T : SingletonBehaviour<
 			if (s_instance == null)
 			{
 				// Only logs the missing instance; the getter still returns null.
-				LogErrorAndQuit("expected instance of " + typeof(T));
+				LogErrorWithLocation("expected instance of " + typeof(T));
 			}
 			return s_instance;
 		}
@@ -33,7 +33,7 @@ public class SingletonBehaviour<T> : MonoBehaviour where T : SingletonBehaviour<
 		// A second instance logs but then replaces the first as the stored instance.
 		if (s_instance != null)
 		{
-			LogErrorAndQuit("expected no other " + typeof(T) + " around, but found " + s_instance);
+			LogErrorWithLocation("expected no other " + typeof(T) + " around, but found " + s_instance);
 		}
 		s_instance = (T)this;
 	}
@@ -43,7 +43,7 @@ public class SingletonBehaviour<T> : MonoBehaviour where T : SingletonBehaviour<
 		// The slot is cleared only when it holds this instance, so a live one that took over stays.
 		if (s_instance != this)
 		{
-			LogErrorAndQuit("expected " + gameObject + " to be only T on destroy, but also found" + s_instance);
+			LogErrorWithLocation("expected " + gameObject + " to be only T on destroy, but also found" + s_instance);
 		}
 		else
 		{
@@ -51,7 +51,7 @@ public class SingletonBehaviour<T> : MonoBehaviour where T : SingletonBehaviour<
 		}
 	}
 
-	private static void LogErrorAndQuit(string msg)
+	private static void LogErrorWithLocation(string msg)
 	{
 		Debug.LogError(msg + ": " + HelperFuncs.GetLocation(10));
 	}

@@ -141,7 +141,6 @@ public class SocialMatchController : MonoBehaviour
 
 	public bool IsLeaderboardAvailableFor(EnumLeaderboardMapKeyString eStringToLookFor)
 	{
-		LeaderboardMap map = FindLeaderboardMapFor(eStringToLookFor);
-		return map != null;
+		return FindLeaderboardMapFor(eStringToLookFor) != null;
 	}
 }

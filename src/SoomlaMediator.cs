@@ -207,8 +207,7 @@ public class SoomlaMediator : SingletonBehaviour<SoomlaMediator>
 		try
 		{
 			string purchaseListJson = ObscuredPrefs.GetString(s_unverifiedListPref, "[]");
-			List<UnverifiedPurchase> purchaseList = JsonMapper.ToObject<List<UnverifiedPurchase>>(purchaseListJson);
-			return purchaseList;
+			return JsonMapper.ToObject<List<UnverifiedPurchase>>(purchaseListJson);
 		}
 		catch (Exception err)
 		{

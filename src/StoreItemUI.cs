@@ -107,11 +107,9 @@ public class StoreItemUI : MonoBehaviour {
 			backCost.SetActive(false);
 			frontMaxedOut.SetActive(true);
 			backMaxedOut.SetActive(true);
-			string text = Translator.Instance.Translate(Translator.TranslatorKeys.StoreItemMaxedOut);
-			frontMaxedOutText.text = backMaxedOutText.text = text;
+			frontMaxedOutText.text = backMaxedOutText.text = Translator.Instance.Translate(Translator.TranslatorKeys.StoreItemMaxedOut);
 		} else {
-			string text = cost.ToString("n0");
-			frontCostText.text = backCostText.text = text;
+			frontCostText.text = backCostText.text = cost.ToString("n0");
 		}
  
 		buyButtonText.text = Translator.Instance.Translate( Translator.TranslatorKeys.StoreItemUpgrade );

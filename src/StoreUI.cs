@@ -63,14 +63,14 @@ public class StoreUI : SingletonBehaviour<StoreUI> {
         // The tutorial and the shrine reminder are never shown on the same visit.
         if (MetaGame.Instance.IsShowUpgradesTutorial) {
             
-            Action thisAcm = ()=> {
+            Action onTutorialComplete = ()=> {
                 UIManager.Instance.TutorialOffAndRemoveAll();
                 MetaGame.Instance.IsShowUpgradesTutorial = false;
                 MetaGame.Instance.IsUpgradesTutorialDone = true;
             };
             UIManager.Instance.InstantiateMultiStepMessage( 
                     Translator.TranslatorMultistepKeys.UpgradesTutorialScreen, 
-                    null, thisAcm, GameResourceName.popupMaster 
+                    null, onTutorialComplete, GameResourceName.popupMaster 
             );
 
         } else {

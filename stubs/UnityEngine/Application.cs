@@ -7,11 +7,11 @@ namespace UnityEngine {
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 		public static event LogCallback logMessageReceived;
 
-		static string dataPath;
+		static string persistentPath;
 
 		/// <summary>The environment variable GAME_DATA_PATH if set, else "profile" beside the program; Engine.Reset sets it.</summary>
 		public static string persistentDataPath =>
-			dataPath ??= Environment.GetEnvironmentVariable("GAME_DATA_PATH") is string s && s != "" ? s : Path.Combine(AppContext.BaseDirectory, "profile");
+			persistentPath ??= Environment.GetEnvironmentVariable("GAME_DATA_PATH") is string s && s != "" ? s : Path.Combine(AppContext.BaseDirectory, "profile");
 
 		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 		public static bool isEditor => false;
@@ -36,7 +36,7 @@ namespace UnityEngine {
 
 		internal static void Reset(string persistentDataPath) {
 			logMessageReceived = null;
-			dataPath = persistentDataPath;
+			persistentPath = persistentDataPath;
 			backgroundLoadingPriority = ThreadPriority.Normal;
 		}
 	}

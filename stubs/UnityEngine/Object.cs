@@ -134,9 +134,9 @@ namespace UnityEngine {
 			}
 			Type t = v.GetType();
 			if (!t.IsClass || !IsUserSerializable(t) || t.GetConstructor(Type.EmptyTypes) == null) return v;
-			object n = Activator.CreateInstance(t);
-			CopyFields(v, n, map);
-			return n;
+			object copy = Activator.CreateInstance(t);
+			CopyFields(v, copy, map);
+			return copy;
 		}
 	}
 }

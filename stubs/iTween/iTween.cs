@@ -8,7 +8,7 @@ public class iTween : MonoBehaviour {
 
 	Hashtable args;
 	bool punch, local, began;
-	float time, delay, t;
+	float time, waited, t;
 	Vector3 from, to;
 
 	public static Hashtable Hash(params object[] args) {
@@ -28,12 +28,12 @@ public class iTween : MonoBehaviour {
 
 	public static int Count(GameObject target) => target.GetComponents<iTween>().Length;
 
-	float Arg(string key, float value) => args.ContainsKey(key) ? Convert.ToSingle(args[key]) : value;
+	float Arg(string key, float defaultValue) => args.ContainsKey(key) ? Convert.ToSingle(args[key]) : defaultValue;
 
 	void Update() {
 		if (!began) {
 			time = Arg("time", 1);
-			if ((delay += Time.deltaTime) < Arg("delay", 0)) return;
+			if ((waited += Time.deltaTime) < Arg("delay", 0)) return;
 			began = true;
 			local = args["islocal"] is true;
 			from = punch ? transform.localScale : local ? transform.localPosition : transform.position;
