@@ -79,10 +79,8 @@ public class EnemyFactory {
 /// A list whose foreach loops each get an enumerator of their own over a copy, so a loop left
 /// early or run inside another still sees every element.
 /// </summary>
-public class MonoBehaviourList<T>:IEnumerator where T : MonoBehaviour {
+public class MonoBehaviourList<T> where T : MonoBehaviour {
     List<T> all = new List<T>();
-
-    int position = -1;
 
     public void Clear() {
         foreach (T element in all) {
@@ -109,25 +107,5 @@ public class MonoBehaviourList<T>:IEnumerator where T : MonoBehaviour {
 
     public IEnumerator GetEnumerator() {
         return all.ToArray().GetEnumerator();
-    }
-
-    public bool MoveNext() {
-        position++;
-        if (position < all.Count) {
-            return true;
-        } else {
-            Reset();
-            return false;
-        }
-    }
-
-    public void Reset() {
-        position = -1;
-    }
-
-    public object Current {
-        get {
-            return (all[position]);
-        }
     }
 }
